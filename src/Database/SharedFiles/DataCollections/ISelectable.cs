@@ -1,0 +1,16 @@
+namespace Velviza.FRS.Database.DataCollections
+{
+    /// <summary>
+    /// Selectable interface.
+    /// </summary>
+    public interface ISelectable
+    {
+        /// <summary>
+        /// Gets or sets a value indicating whether this instance is selected.
+        /// </summary>
+        /// <value>
+        /// <c>true</c> if this instance is selected; otherwise, <c>false</c>.
+        /// </value>
+        bool IsSelected { get; set; }
+    }
+}

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Velviza.Frs.Database.Data;
+
+namespace Velviza.Frs.Database.Search
+{
+    public class ThreadedSearcher : IThreadedSearcher
+    {
+        private IPlotSearcher _searcher;
+        private SearchParameters _parameters;
+        private Thread _thread;
+        private bool _resultsPushed;
+        public event EventHandler<PlotSearchCompletedEventArgs> SearchCompleted;
+
+        private void RunThread()
+        {
+            IList<PlotPosition> positions = _searcher.FindPlots(_parameters);
+
+            // Call delegate.
+            if (SearchCompleted != null)
+            {
+                SearchCompleted(this, new PlotSearchCompletedEventArgs(positions, _searcher.SearchType,
+                                                                       _parameters, false));
+            }
+
+            _resultsPushed = true;
+
+            // Flags searching complete if not already called on the main thread.
+            SearchInProgress = false;
+        }
+
+        public void Start(IPlotSearcher plotSearcher, SearchParameters searchParameters)
+        {
+            if (plotSearcher == null)
+            {
+                throw new ArgumentNullException("plotSearcher", "The plot searcher cannot be null.");
+            }
+
+            if (searchParameters == null)
+            {
+                throw new ArgumentNullException("searchParameters", "The search parameters cannot be null.");
+            }
+
+            _searcher = plotSearcher;
+            _parameters = searchParameters;
+            _resultsPushed = false;
+
+            // Create prime searchign thread.
+            _thread = new Thread(RunThread) {Name = "Threaded Search Thread", IsBackground = true};
+
+            // Start thread.
+            _thread.Start();
+
+            // Indicate searching is in progress.
+            SearchInProgress = true;
+        }
+
+        public void Stop()
+        {
+            if (_thread != null)
+            {
+                try
+                {
+                    _thread.Abort();
+                }
+                catch (ThreadAbortException)
+                {
+                    // Intentinoally surpressed.
+                }
+            }
+
+            SearchInProgress = false;
+
+            if (!_resultsPushed && SearchCompleted != null)
+            {
+                SearchCompleted(this, new PlotSearchCompletedEventArgs(null, _searcher.SearchType,
+                                                                       _parameters, true));
+            }
+        }
+
+        public bool SearchInProgress { get; private set; }
+    }
+}
