@@ -1,0 +1,9 @@
+namespace Velviza.FRS.Database.DataCollections
+{
+    /// <summary>
+    /// Listable interface.
+    /// </summary>
+    public interface IListable
+    {
+    }
+}
