@@ -41,6 +41,10 @@ namespace Velviza.Frs.Database {
                 var regex = new Regex ( @"^(\\{1}|((\\{1})[^\\]([^/:*?<>""|]*))+)$", RegexOptions.IgnoreCase | RegexOptions.Compiled );
                 return regex.IsMatch ( path );
             }
+            else if ( Environment.OSVersion.Platform == PlatformID.Unix ) {
+                var regex = new Regex ( @"^(/{1}|((/{1})[^/\0]+)+/?)$", RegexOptions.Compiled );
+                return regex.IsMatch ( path );
+            }
             else {
                 var regex = new Regex ( @"^(([a-zA-Z]\:)|(\\))(\\{1}|((\\{1})[^\\]([^/:*?<>""|]*))+)$", RegexOptions.IgnoreCase | RegexOptions.Compiled );
                 return regex.IsMatch ( path );
@@ -66,8 +70,8 @@ namespace Velviza.Frs.Database {
         /// </summary>
         /// <returns>A <see cref="string"/> of the current executing directory path.</returns>
         public static string GetCurrentExecutingPath ( ) {
-            string appPath = Path.GetDirectoryName ( Assembly.GetExecutingAssembly ( ).GetName ( ).CodeBase );
-            appPath = appPath.Replace ( "file:\\", string.Empty ) + "\\";
+            string appPath = Path.GetDirectoryName ( new Uri ( Assembly.GetExecutingAssembly ( ).GetName ( ).CodeBase ).LocalPath );
+            appPath = appPath + Path.DirectorySeparatorChar;
             return appPath;
         }
     }
