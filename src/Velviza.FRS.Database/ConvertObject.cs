@@ -7,10 +7,10 @@ using System.Data.SqlTypes;
 namespace Velviza.Frs.Database
 {
    
-    public class ConvertObject
+    public static class ConvertObject
     {
         #region IdentifierData
-        public static IdentifierData ToIdentifierDataRecord(System.Data.IDataRecord reader)
+        public static IdentifierData ToIdentifierDataRecord(this System.Data.IDataRecord reader)
         {
             IdentifierData data = new IdentifierData
                                        {
@@ -24,7 +24,7 @@ namespace Velviza.Frs.Database
             return data;
         }
 
-        public static IdentifierData ToIdentifierDataRecord(SqlCeResultSet resultSet)
+        public static IdentifierData ToIdentifierDataRecord(this SqlCeResultSet resultSet)
         {
             IdentifierData data = new IdentifierData
                                       {
@@ -41,7 +41,7 @@ namespace Velviza.Frs.Database
         #endregion IdentifierData
 
         #region Identifier
-        public static Identifier ToIdentifierRecord(IDataRecord reader)
+        public static Identifier ToIdentifierRecord(this IDataRecord reader)
         {
             Identifier iden = new Identifier
                                   {
@@ -55,7 +55,7 @@ namespace Velviza.Frs.Database
             return iden;
         }
 
-        public static Identifier ToIdentifierRecord(SqlCeResultSet resultSet)
+        public static Identifier ToIdentifierRecord(this SqlCeResultSet resultSet)
         {
             Identifier iden = new Identifier
                                   {
@@ -72,7 +72,7 @@ namespace Velviza.Frs.Database
         #endregion Identifier
 
         #region MapInfo
-        public static MapInfo ToMapInfoRecord(SqlCeResultSet resultSet)
+        public static MapInfo ToMapInfoRecord(this SqlCeResultSet resultSet)
         {
             var  mapInfo = new MapInfo
                                   {
@@ -92,7 +92,7 @@ namespace Velviza.Frs.Database
         /// </summary>
         /// <param name="reader"></param>
         /// <returns>Map infomation record</returns>
-        public static Map ToMapRecord(IDataRecord reader)
+        public static Map ToMapRecord(this IDataRecord reader)
         {
             Map map = new Map();
             object colData = reader["Name"];
@@ -259,7 +259,7 @@ namespace Velviza.Frs.Database
         #endregion
 
         #region MapTraitTemplateInfo
-        public static MapTraitTemplateInfo ToMapTraitTemplateInfoRecord(SqlCeResultSet resultSet)
+        public static MapTraitTemplateInfo ToMapTraitTemplateInfoRecord(this SqlCeResultSet resultSet)
         {
             var trait = ToTraitRecord(resultSet);
 
@@ -277,7 +277,7 @@ namespace Velviza.Frs.Database
         #endregion MapTraitTemplateInfo
 
         #region MasterTemplates
-        public static MasterTemplates ToMasterTemplateRecord(IDataRecord reader)
+        public static MasterTemplates ToMasterTemplateRecord(this IDataRecord reader)
         {
             MasterTemplates template = new MasterTemplates();
             object colData = reader["TemplateId"];
@@ -308,7 +308,7 @@ namespace Velviza.Frs.Database
         #endregion MasterTemplates
 
         #region NavigationData
-        public static NavigationData ToNavigationDataRecord(IDataRecord reader)
+        public static NavigationData ToNavigationDataRecord(this IDataRecord reader)
         {
             NavigationData data = new NavigationData
                                       {
@@ -327,7 +327,7 @@ namespace Velviza.Frs.Database
             return data;
         }
 
-        public static NavigationData ToNavigationDataRecord(SqlCeResultSet resultSet)
+        public static NavigationData ToNavigationDataRecord(this SqlCeResultSet resultSet)
         {
             NavigationData data = new NavigationData
                                       {
@@ -348,7 +348,7 @@ namespace Velviza.Frs.Database
         #endregion NavigationData
 
         #region Plot
-        public static Plot ToPlotRecord(IDataRecord reader)
+        public static Plot ToPlotRecord(this IDataRecord reader)
         {
             Plot plot = new Plot
                             {
@@ -368,7 +368,7 @@ namespace Velviza.Frs.Database
             return plot;
         }
 
-        public static Plot ToPlotRecord(SqlCeResultSet resultSet)
+        public static Plot ToPlotRecord(this SqlCeResultSet resultSet)
         {
             Plot plot = new Plot
             {
@@ -387,7 +387,7 @@ namespace Velviza.Frs.Database
         #endregion Plot
 
         #region StringData
-        public static StringData ToStringDataRecord(IDataRecord reader)
+        public static StringData ToStringDataRecord(this IDataRecord reader)
         {
             StringData data = new StringData
                                   {
@@ -399,7 +399,7 @@ namespace Velviza.Frs.Database
             return data;
         }
 
-        public static StringData ToStringDataRecord(SqlCeResultSet resultSet)
+        public static StringData ToStringDataRecord(this SqlCeResultSet resultSet)
         {
             StringData data = new StringData
                                   {
@@ -411,7 +411,7 @@ namespace Velviza.Frs.Database
             return data;
         }
 
-        public static StringData[] ToStringDataRecord(string data)
+        public static StringData[] ToStringDataRecord(this string data)
         {
             int numberOfParts;
             if (data.Length >= 200)
@@ -449,7 +449,7 @@ namespace Velviza.Frs.Database
         #endregion StringData
 
         #region SubMap
-        public static SubMap ToSubMapRecord(IDataRecord reader)
+        public static SubMap ToSubMapRecord(this IDataRecord reader)
         {
             SubMap info = new SubMap
                               {
@@ -464,7 +464,7 @@ namespace Velviza.Frs.Database
             return info;
         }
 
-        public static SubMap ToSubMapRecord(SqlCeResultSet resultSet)
+        public static SubMap ToSubMapRecord(this SqlCeResultSet resultSet)
         {
             SubMap self = new SubMap
             {
@@ -480,7 +480,7 @@ namespace Velviza.Frs.Database
         #endregion SubMap
 
         #region SubPlotInfo
-        public static SubPlotInfo ToSubPlotInfoRecord(SqlCeResultSet resultSet)
+        public static SubPlotInfo ToSubPlotInfoRecord(this SqlCeResultSet resultSet)
         {
             SubPlotInfo info = new SubPlotInfo
                                    {
@@ -497,7 +497,7 @@ namespace Velviza.Frs.Database
         #endregion SubPlotInfo
 
         #region SubPlot
-        public static SubPlot ToSubPlotRecord(IDataRecord reader)
+        public static SubPlot ToSubPlotRecord(this IDataRecord reader)
         {
             SubPlot subPlot = new SubPlot
                                   {
@@ -511,7 +511,7 @@ namespace Velviza.Frs.Database
             return subPlot;
         }
 
-        public static SubPlot ToSubPlotRecord(SqlCeResultSet resultSet)
+        public static SubPlot ToSubPlotRecord(this SqlCeResultSet resultSet)
         {
             SubPlot subPlot = new SubPlot
             {
@@ -527,7 +527,7 @@ namespace Velviza.Frs.Database
         #endregion
 
         #region SystemTraitTemplateInfo
-        public static SystemTraitTemplateInfo ToSystemTraitTemplateInfo(SqlCeResultSet resultSet)
+        public static SystemTraitTemplateInfo ToSystemTraitTemplateInfo(this SqlCeResultSet resultSet)
         {
             var trait = ToTraitRecord(resultSet);
 
@@ -542,7 +542,7 @@ namespace Velviza.Frs.Database
         #endregion SystemTrateTemplateInfo
 
         #region TemplateDetails
-        public static TemplateDetails ToTemplateDetailRecord(IDataRecord reader)
+        public static TemplateDetails ToTemplateDetailRecord(this IDataRecord reader)
         {
             TemplateDetails master = new TemplateDetails();
             object colData = reader["TemplateId"];
@@ -572,7 +572,7 @@ namespace Velviza.Frs.Database
         #endregion TemplateDetails
 
         #region Template
-        public static Template ToTemplateRecord(IDataRecord reader)
+        public static Template ToTemplateRecord(this IDataRecord reader)
         {
             Template nextTemplate = new Template
                                         {
@@ -588,7 +588,7 @@ namespace Velviza.Frs.Database
             return nextTemplate;
         }
 
-        public static Template ToTemplateRecord(SqlCeResultSet resultSet)
+        public static Template ToTemplateRecord(this SqlCeResultSet resultSet)
         {
             Template nextTemplate = new Template
             {
@@ -606,7 +606,7 @@ namespace Velviza.Frs.Database
         #endregion
 
         #region TraitData
-        public static TraitData ToTraitDataRecord(IDataRecord reader)
+        public static TraitData ToTraitDataRecord(this IDataRecord reader)
         {
             TraitData data = new TraitData
                                  {
@@ -625,7 +625,7 @@ namespace Velviza.Frs.Database
             return data;
         }
 
-        public static TraitData ToTraitDataRecord(SqlCeResultSet resultSet)
+        public static TraitData ToTraitDataRecord(this SqlCeResultSet resultSet)
         {
             TraitData data = new TraitData
                                  {
@@ -647,7 +647,7 @@ namespace Velviza.Frs.Database
         #endregion TraitData
 
         #region Trait
-        public static Trait ToTraitRecord(IDataRecord reader)
+        public static Trait ToTraitRecord(this IDataRecord reader)
         {
             Trait trait = new Trait
                               {
@@ -685,7 +685,7 @@ namespace Velviza.Frs.Database
             return trait;
         }
 
-        public static Trait ToTraitRecord(SqlCeResultSet resultSet)
+        public static Trait ToTraitRecord(this SqlCeResultSet resultSet)
         {
             Trait trait = new Trait
             {
@@ -725,7 +725,7 @@ namespace Velviza.Frs.Database
         #endregion TraitRecord
 
         #region TraitTemplates
-        public static TraitTemplates ToTraitTemplateRecord(IDataRecord reader)
+        public static TraitTemplates ToTraitTemplateRecord(this IDataRecord reader)
         {
             TraitTemplates traitTemplates = new TraitTemplates
                                                 {
@@ -740,7 +740,7 @@ namespace Velviza.Frs.Database
             return traitTemplates;
         }
 
-        public static TraitTemplates ToTraitTemplateRecord(SqlCeResultSet resultSet)
+        public static TraitTemplates ToTraitTemplateRecord(this SqlCeResultSet resultSet)
         {
             TraitTemplates traitTemplates = new TraitTemplates
             {

@@ -354,7 +354,7 @@ namespace Velviza.Frs.Database
         /// <param name="startData">The starting data in the search string.</param>
         /// <param name="endData">The ending data in the search string.</param>
         /// <returns>The microsoft sqlce result set.</returns>
-        protected SqlCeResultSet ExecuteTableDirectResultSet(SqlCeConnection connection, string tableName, string indexName, DbRangeOptions rangeOptions, object[] startData, object[] endData)
+        protected SqlCeResultSet ExecuteTableDirectResultSet(SqlCeConnection connection, string tableName, string indexName, DbRangeOptions rangeOptions, object[] startData, object[] endData = null)
         {
             if (connection.State != System.Data.ConnectionState.Open)
                 throw new DatabaseConnectionNotOpenException(ResourceFetcher.GetResourceString("ConnectionToDatabaseIsNotOpen"));

@@ -1048,7 +1048,7 @@ namespace Velviza.FRS.Database
 
          _traitDataResultSet = ExecuteTableDirectResultSet(_connection, TraitDataTableName,
                                                            TraitDataIndexPlotId, DbRangeOptions.Match,
-                                                           new[]
+                                                           new object[]
                                                               {
                                                                traitData.PlotId, traitData.SubPlotId,
                                                                traitData.RepId, traitData.TraitId
@@ -1880,7 +1880,7 @@ namespace Velviza.FRS.Database
             throw new ArgumentOutOfRangeException("templateId", "must be greater than zero.");
 
          ReadTemplate(templateId);
-         if (_templatesResultSet == null)
+         if (_templatesResultSet == null || !_templatesResultSet.ReadFirst())
             throw new DatabaseException("Template does not exist or is corrupted.");
 
          int nextSequenceNumber = _templatesResultSet.GetInt32(3);
@@ -2012,7 +2012,6 @@ namespace Velviza.FRS.Database
          if (!_identifierDataResultSet.ReadFirst())
             return null;
          IdentifierData id = _identifierDataResultSet.ToIdentifierDataRecord();
-         _identifiersResultSet.Dispose();
          return id;
       }
 
@@ -2026,7 +2025,6 @@ namespace Velviza.FRS.Database
             return null;
          }
          IdentifierData id = _identifierDataResultSet.ToIdentifierDataRecord();
-         _identifiersResultSet.Dispose();
          return id;
       }
 
@@ -3223,6 +3221,16 @@ namespace Velviza.FRS.Database
 
       public void SavePlotIdentifierData(PlotKey plotKey, IdentifierData identifierData)
       {
+         identifierData.PlotId = plotKey.PlotId;
+         identifierData.SubPlotId = plotKey.SubPlotId;
+         try
+         {
+            AddIdentifierDataRecord(identifierData);
+         }
+         catch (DuplicateRecordException)
+         {
+            UpdateIdentifierData(identifierData);
+         }
       }
 
       private string GetIdentifierStringFromRecord(IDataRecord resultSet, Identifier.IdentifierType identifierType)
