@@ -1,3 +1,4 @@
+using System;
 using Velviza.Frs.Database.Data;
 using Velviza.Frs.Database.Exceptions;
 using Xunit;
@@ -11,6 +12,12 @@ namespace Velviza.Frs.Database.Tests
         {
             var ex = Assert.Throws<PlotPositionException>(() => new PlotPosition(0, 1));
             Assert.Equal("This number must be greater than zero.", ex.Message);
+        }
+
+        [Fact]
+        public void ExecutingPathIsTheLibrarysFolder()
+        {
+            Assert.Equal(AppContext.BaseDirectory, ResourceFetcher.GetCurrentExecutingPath());
         }
     }
 }

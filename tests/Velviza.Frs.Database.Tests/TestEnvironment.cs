@@ -15,12 +15,15 @@ namespace Velviza.Frs.Database.Tests
 
         public static readonly string Root = Path.Combine(Path.GetTempPath(), "frs-tests-" + Guid.NewGuid().ToString("N"));
 
+        public static readonly string LogFolder = Path.Combine(Root, "logs");
+
         [ModuleInitializer]
         internal static void Initialize()
         {
             string config = Path.Combine(Root, "config");
             Directory.CreateDirectory(config);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            FrsDatabase.Instance.LogPath = LogFolder;
         }
 
         public static string NewFolder()
