@@ -467,7 +467,7 @@ namespace Velviza.Frs.Database.DataImport
             }
             catch (FormatException)
             {
-                throw new TraitImportException(String.Format("Error on line {0}: The repetitive field value is invalid.", traitLine.LineNumber));
+                throw new TraitImportException(String.Format("Error on line {0}: The system trait field value is invalid.", traitLine.LineNumber));
             }
 
 			var trait = new Frs.Database.Data.Trait

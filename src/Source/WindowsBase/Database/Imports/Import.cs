@@ -730,7 +730,7 @@ namespace Velviza.Frs.Database.DataImport
 
         private void SetDataType(ref List<Identifier> identifiers, ref List<Trait> traits)
         { 
-            for (var i = 2; i < identifiers.Count; i++)
+            for (var i = 0; i < identifiers.Count; i++)
             {
                 var identifier = identifiers[i];
                 var foundTrait = TraitList.Find(t => t.Name == identifier.Name);
