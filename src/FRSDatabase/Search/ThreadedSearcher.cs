@@ -17,6 +17,12 @@ namespace Velviza.Frs.Database.Search
         {
             IList<PlotPosition> positions = _searcher.FindPlots(_parameters);
 
+            // Drops the results of a search that was stopped or started again.
+            if (_thread != Thread.CurrentThread)
+            {
+                return;
+            }
+
             // Call delegate.
             if (SearchCompleted != null)
             {
@@ -49,26 +55,17 @@ namespace Velviza.Frs.Database.Search
             // Create prime searchign thread.
             _thread = new Thread(RunThread) {Name = "Threaded Search Thread", IsBackground = true};
 
-            // Start thread.
-            _thread.Start();
-
             // Indicate searching is in progress.
             SearchInProgress = true;
+
+            // Start thread.
+            _thread.Start();
         }
 
         public void Stop()
         {
-            if (_thread != null)
-            {
-                try
-                {
-                    _thread.Abort();
-                }
-                catch (ThreadAbortException)
-                {
-                    // Intentinoally surpressed.
-                }
-            }
+            // Thread.Abort is not supported on .NET: the search thread runs on and drops its results.
+            _thread = null;
 
             SearchInProgress = false;
 
