@@ -40,9 +40,8 @@ public class SqlCeDataReader : DbDataReader
 
     internal SqlCeRow Current { get; set; }
 
-    /// <summary>Gets the current row; before the first move, the first row.</summary>
-    internal SqlCeRow CurrentRow =>
-        Current ?? (Position < 0 && Rows.Count > 0 ? Rows[0] : throw new InvalidOperationException("No data exists for the row/column."));
+    /// <summary>Gets the current row.</summary>
+    internal SqlCeRow CurrentRow => Current ?? throw new InvalidOperationException("No data exists for the row/column.");
 
     public override object this[int ordinal] => GetValue(ordinal);
 
