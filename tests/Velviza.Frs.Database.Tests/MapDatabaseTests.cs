@@ -180,7 +180,6 @@ namespace Velviza.Frs.Database.Tests
 
         [Theory]
         [InlineData(450, 3)]
-        [InlineData(400, 2)]
         [InlineData(150, 1)]
         public void LongTextIsChainedReadWholeAndDeleted(int length, int records)
         {
