@@ -104,6 +104,26 @@ namespace Velviza.Frs.Database.Tests
         }
 
         [Fact]
+        public void SubPlotWalkReadsEverySubPlotOfAPlotToItsEnd()
+        {
+            MapDatabase db = NewMap();
+            int plotId = AddPlot(db, 2, 3);
+            foreach (int row in new[] { 3, 1, 2 })
+                db.AddSubPlotRecord(new SubPlot(At(1, row)) { PlotId = plotId, DisplayPlotPosition = At(1, row) });
+            Func<SubPlot, List<int>> walk = first =>
+                {
+                    var rows = new List<int>();
+                    for (SubPlot subPlot = first; subPlot != null; subPlot = db.ReadNextSubPlotInPlot())
+                        rows.Add(subPlot.SubPlotPosition.Row);
+                    return rows;
+                };
+
+            Assert.Equal(new[] { 1, 2, 3 }, walk(db.ReadFirstSubPlotInPlot(plotId)));
+            Assert.Equal(new[] { 1, 2, 3 }, walk(db.ReadFirstSubPlotInPlot(2, 3)));
+            db.Disconnect();
+        }
+
+        [Fact]
         public void PlotAndSubPlotIdsAreFoundOrCreated()
         {
             MapDatabase db = NewMap();

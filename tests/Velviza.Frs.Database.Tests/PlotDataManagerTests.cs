@@ -53,13 +53,13 @@ namespace Velviza.Frs.Database.Tests
             SystemData.Instance.BackupDirectory = _backupDirectory;
         }
 
-        private static PlotDataManager NewManager()
+        private static PlotDataManager NewManager(int cacheSize = 50)
         {
             MapDatabase map = FrsDatabase.Instance.Map;
             var subPlotInfo = new SubPlotInfo(new MapSize(2, 2), new PlotPosition(5, 1)) { RowIncrement = 3 };
             return new PlotDataManager(DataControllerFactory.GetTraitDataControllerFromMap(map),
                 DataControllerFactory.GetIdentiferDataControllerFromMap(map), DataControllerFactory.GetPlotRecordCreatorFromMap(map),
-                new PlotPositionCalculator(map.ReadMapRecord(), subPlotInfo), 50);
+                new PlotPositionCalculator(map.ReadMapRecord(), subPlotInfo), cacheSize);
         }
 
         private static string[][] BackupLines()
@@ -92,6 +92,44 @@ namespace Velviza.Frs.Database.Tests
             Assert.False(manager.RemoveTraitData(query, _identifiers, _traits));
             Assert.Equal(new[] { "11", "9", "", "", "deleted", "", "" }, BackupLines().Last());
             Assert.Equal(2, BackupLines().Length);
+        }
+
+        [Fact]
+        public void RepetitiveTraitKeepsAValueForEachDate()
+        {
+            MapDatabase map = FrsDatabase.Instance.Map;
+            int traitId = map.AddTraitRecord(new Trait { Name = "Count", Description = string.Empty, Type = Trait.TraitType.Int, Repetitive = true });
+            foreach (DateTime day in new[] { new DateTime(2026, 5, 31), new DateTime(2026, 6, 30) })
+                map.AddTraitTemplateRecord(new TraitTemplates
+                    { TemplateId = _traits[0].TemplateId, TraitId = traitId, RepId = day, SortOrder = 9, Visible = true, Editable = true });
+            List<MapTraitTemplateInfo> traits = map.GetAllTraitsInTemplateAsList(_traits[0].TemplateId);
+            TraitQuery[] queries = traits.Where(t => t.TraitId == traitId).Select(t => new TraitQuery(new PlotPosition(1, 1), PlotPosition.Empty, t)).ToArray();
+            PlotDataManager manager = NewManager();
+
+            manager.SaveTraitData(queries[0], new TraitSaveData(40, queries[0].Trait), _identifiers, traits);
+            manager.SaveTraitData(queries[1], new TraitSaveData(55, queries[1].Trait), _identifiers, traits);
+
+            Assert.Equal(new[] { "40", "55" }, queries.Select(manager.GetTraitText));
+            Assert.Equal(new[] { "40", "55" }, queries.Select(NewManager().GetTraitText));
+        }
+
+        [Fact]
+        public void SaveTraitDataCreatesPlotsThatWereReadBeforeTheyExisted()
+        {
+            var plot = new TraitQuery(new PlotPosition(2, 3), PlotPosition.Empty, _traits[0]);
+            PlotDataManager manager = NewManager(1);
+            Assert.Equal(string.Empty, manager.GetTraitText(plot));
+            Assert.Equal("7", manager.SaveTraitData(plot, new TraitSaveData(7, _traits[0]), _identifiers, _traits));
+
+            var subPlot = new TraitQuery(new PlotPosition(2, 4), new PlotPosition(1, 2), _traits[0]);
+            manager = NewManager(2);
+            manager.GetTraitText(new TraitQuery(new PlotPosition(2, 4), PlotPosition.Empty, _traits[0]));
+            Assert.Equal(string.Empty, manager.GetTraitText(subPlot));
+            Assert.Equal("8", manager.SaveTraitData(subPlot, new TraitSaveData(8, _traits[0]), _identifiers, _traits));
+
+            Assert.True(manager.PlotHasData(new PlotPosition(2, 4), true));
+            Assert.Equal("7", NewManager().GetTraitText(plot));
+            Assert.Equal("8", NewManager().GetTraitText(subPlot));
         }
 
         public static IEnumerable<object[]> TraitValues()

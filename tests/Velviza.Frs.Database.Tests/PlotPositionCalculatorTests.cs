@@ -7,27 +7,32 @@ namespace Velviza.Frs.Database.Tests
 {
     public class PlotPositionCalculatorTests
     {
-        // 3 ranges by 4 rows, two reps of 6 plots: 101-106 and 201-206.
+        // 5 ranges by 5 rows: Map's defaults, 1-25; reps of 12 plots, 1-12, 101-112 and 201; reps of 4 plots, 301-304 to 901.
         [Theory]
-        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Horizontal, 202, 102)]
-        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Horizontal, 105, 102)]
-        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Vertical, 102, 106)]
-        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Vertical, 102, 104)]
-        public void StandardPlotIdAndPhysicalPositionAreInverses(Map.LayoutPattern pattern, Map.PatternDirection direction, int id21, int id12)
+        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Horizontal, 1, 1, 1, 6, 2)]
+        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Vertical, 1, 1, 1, 2, 6)]
+        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Horizontal, 1, 1, 1, 10, 2)]
+        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Vertical, 1, 1, 1, 2, 10)]
+        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Horizontal, 1, 100, 12, 6, 2)]
+        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Vertical, 1, 100, 12, 2, 10)]
+        [InlineData(Map.LayoutPattern.Serpentine, Map.PatternDirection.Horizontal, 301, 100, 4, 502, 302)]
+        [InlineData(Map.LayoutPattern.Sequential, Map.PatternDirection.Vertical, 301, 100, 4, 302, 402)]
+        public void StandardPlotIdAndPhysicalPositionAreInverses(Map.LayoutPattern pattern, Map.PatternDirection direction,
+                                                                 int start, int repIncrement, int plotsPerRep, int id21, int id12)
         {
-            var calculator = new PlotPositionCalculator(new Map(new MapSize(3, 4), new PlotPosition(1, 1))
+            Func<PlotPositionCalculator> calculator = () => new PlotPositionCalculator(new Map(new MapSize(5, 5), new PlotPosition(1, 1))
             {
                 MapLayoutPattern = pattern, MapPatternDirection = direction,
-                StartingPlotIdentifier = 101, RepIncrement = 100, PlotsPerRep = 6
+                StartingPlotIdentifier = start, RepIncrement = repIncrement, PlotsPerRep = plotsPerRep
             }, new SubPlotInfo());
 
-            Assert.Equal(id21, calculator.GetStandardPlotId(new PlotPosition(2, 1)));
-            Assert.Equal(id12, calculator.GetStandardPlotId(new PlotPosition(1, 2)));
-            for (int range = 3; range >= 1; range--)
-                for (int row = 1; row <= 4; row++)
+            Assert.Equal(id21, calculator().GetStandardPlotId(new PlotPosition(2, 1)));
+            Assert.Equal(id12, calculator().GetStandardPlotId(new PlotPosition(1, 2)));
+            for (int range = 1; range <= 5; range++)
+                for (int row = 1; row <= 5; row++)
                 {
                     var position = new PlotPosition(range, row);
-                    Assert.Equal(position, calculator.GetPlotPhysicalPosition(calculator.GetStandardPlotId(position)));
+                    Assert.Equal(position, calculator().GetPlotPhysicalPosition(calculator().GetStandardPlotId(position)));
                 }
         }
 

@@ -204,8 +204,7 @@ namespace Velviza.FRS.Database.Cache
                     PlotKey plotKey = _plotCache[plotLevelKey].PlotKey;
                     if (plotKey.PlotId == 0)
                     {
-                        _plotCache.Remove(plotLevelKey);
-                        AddNewPlotCacheItem(plotLevelKey, false);
+                        _plotCache[plotLevelKey] = _cacheItemCreator.CreatePlotCacheItem(plotLevelKey.PlotPosition, plotLevelKey.SubPlotPosition, false);
                     }
 
                     _plotCache[plotLevelKey].CheckedForSubPlotData = dataCheckedFor;
@@ -269,11 +268,8 @@ namespace Velviza.FRS.Database.Cache
 
             if (recreatePlot)
             {
-                // Remove old plot tag from cache and refresh it.
-                _plotCache.Remove(plotKey);
-
-                // Add new plot cache item, this forces the plot to be created either in the database.
-                AddNewPlotCacheItem(plotKey, true);
+                // Replace the old plot tag in the cache, this forces the plot to be created either in the database.
+                _plotCache[plotKey] = _cacheItemCreator.CreatePlotCacheItem(plotKey.PlotPosition, plotKey.SubPlotPosition, true);
             }
 
             localPlotKey = _plotCache[plotKey].PlotKey;
@@ -526,7 +522,7 @@ namespace Velviza.FRS.Database.Cache
             // For replicated traits, the date is appended.
             if (!trait.RepId.IsNull)
             {
-                return trait.TraitId + trait.RepId.Value.Month + trait.RepId.Value.Day + trait.RepId.Value.Year;
+                return -(trait.TraitId * 100000 + (trait.RepId.Value - new DateTime(1900, 1, 1)).Days);
             }
 
             // For single valued traits, just the id is returned.

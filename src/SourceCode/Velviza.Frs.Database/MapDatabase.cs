@@ -2641,8 +2641,6 @@ namespace Velviza.FRS.Database
          if (!_subPlotsResultSet.ReadFirst())
             return null;
          SubPlot subPlot = _subPlotsResultSet.ToSubPlotRecord();
-         _subPlotsResultSet.Dispose();
-         _subPlotsResultSet = null;
          return subPlot;
       }
 
@@ -2659,8 +2657,6 @@ namespace Velviza.FRS.Database
          if (!_subPlotsResultSet.ReadFirst())
             return null;
          SubPlot subPlot = _subPlotsResultSet.ToSubPlotRecord();
-         _subPlotsResultSet.Dispose();
-         _subPlotsResultSet = null;
          return subPlot;
       }
 
@@ -2676,8 +2672,6 @@ namespace Velviza.FRS.Database
             return null;
          }
          SubPlot subPlot = _subPlotsResultSet.ToSubPlotRecord();
-         _subPlotsResultSet.Dispose();
-         _subPlotsResultSet = null;
          return subPlot;
       }
       

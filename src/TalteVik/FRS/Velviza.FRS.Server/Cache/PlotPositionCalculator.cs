@@ -245,6 +245,8 @@ namespace Velviza.FRS.Database.Cache
                             var displayCount = rowOrRange / _map.MapSize.RowsWide;
                             if(rowOrRange % _map.MapSize.RowsWide != 0)
                                 displayCount++;
+                            if (displayCount <= 0)
+                                displayCount = 1;
                             
                             // Find plot position.
                             if(!FindPlotPositionInRange(standardPlotId, displayCount, ref newPhysicalPosition))
@@ -269,7 +271,7 @@ namespace Velviza.FRS.Database.Cache
                                                 // then move up to the next ranges
                                                 displayCount += 3;
                                                 var found = false;
-                                                for (; !found && displayCount < _map.MapSize.RangesDeep; displayCount++)
+                                                for (; !found && displayCount <= _map.MapSize.RangesDeep; displayCount++)
                                                 {
                                                     found = FindPlotPositionInRange(standardPlotId, displayCount, ref newPhysicalPosition);
                                                 }
@@ -282,12 +284,9 @@ namespace Velviza.FRS.Database.Cache
                                             {
                                                 // start again from the beginning, skipping the ranges already looked at.
                                                 var pastDisplayCount = displayCount;
-                                                if (pastDisplayCount == 3)
-                                                    displayCount = 4;
-                                                else
-                                                    displayCount = 1;
+                                                displayCount = 1;
                                                 var found = false;
-                                                while (!found && displayCount < _map.MapSize.RangesDeep)
+                                                while (!found && displayCount <= _map.MapSize.RangesDeep)
                                                 {
                                                     found = FindPlotPositionInRange(standardPlotId, displayCount, ref newPhysicalPosition);
                                                     if (displayCount + 1 == pastDisplayCount)
@@ -339,6 +338,8 @@ namespace Velviza.FRS.Database.Cache
                             var displayCount = rowOrRange / _map.MapSize.RangesDeep;
                             if(rowOrRange % _map.MapSize.RangesDeep != 0)
                                 displayCount++;
+                            if (displayCount <= 0)
+                                displayCount = 1;
 
                             if(!FindPlotPositionInRow(standardPlotId, displayCount, ref newPhysicalPosition))
                             {
@@ -362,7 +363,7 @@ namespace Velviza.FRS.Database.Cache
                                                 // then move up to the next rows
                                                 displayCount += 3;
                                                 var found = false;
-                                                for (; !found && displayCount < _map.MapSize.RowsWide; displayCount++)
+                                                for (; !found && displayCount <= _map.MapSize.RowsWide; displayCount++)
                                                 {
                                                     found = FindPlotPositionInRow(standardPlotId, displayCount,
                                                         ref newPhysicalPosition);
@@ -376,10 +377,7 @@ namespace Velviza.FRS.Database.Cache
                                             {
                                                 // start again from the beginning, skipping the rows already looked at.
                                                 var pastDisplayCount = displayCount;
-                                                if (pastDisplayCount == 3)
-                                                    displayCount = 4;
-                                                else
-                                                    displayCount = 1;
+                                                displayCount = 1;
                                                 var found = false;
                                                 while (!found && displayCount <= _map.MapSize.RowsWide)
                                                 {
