@@ -10,7 +10,7 @@ namespace Velviza.Frs.Database
     public static class ConvertObject
     {
         #region IdentifierData
-        public static IdentifierData ToIdentifierDataRecord(this System.Data.IDataRecord reader)
+        public static IdentifierData ToIdentifierDataRecord(System.Data.IDataRecord reader)
         {
             IdentifierData data = new IdentifierData
                                        {
@@ -41,7 +41,7 @@ namespace Velviza.Frs.Database
         #endregion IdentifierData
 
         #region Identifier
-        public static Identifier ToIdentifierRecord(this IDataRecord reader)
+        public static Identifier ToIdentifierRecord(IDataRecord reader)
         {
             Identifier iden = new Identifier
                                   {
@@ -308,7 +308,7 @@ namespace Velviza.Frs.Database
         #endregion MasterTemplates
 
         #region NavigationData
-        public static NavigationData ToNavigationDataRecord(this IDataRecord reader)
+        public static NavigationData ToNavigationDataRecord(IDataRecord reader)
         {
             NavigationData data = new NavigationData
                                       {
@@ -348,7 +348,7 @@ namespace Velviza.Frs.Database
         #endregion NavigationData
 
         #region Plot
-        public static Plot ToPlotRecord(this IDataRecord reader)
+        public static Plot ToPlotRecord(IDataRecord reader)
         {
             Plot plot = new Plot
                             {
@@ -387,7 +387,7 @@ namespace Velviza.Frs.Database
         #endregion Plot
 
         #region StringData
-        public static StringData ToStringDataRecord(this IDataRecord reader)
+        public static StringData ToStringDataRecord(IDataRecord reader)
         {
             StringData data = new StringData
                                   {
@@ -449,7 +449,7 @@ namespace Velviza.Frs.Database
         #endregion StringData
 
         #region SubMap
-        public static SubMap ToSubMapRecord(this IDataRecord reader)
+        public static SubMap ToSubMapRecord(IDataRecord reader)
         {
             SubMap info = new SubMap
                               {
@@ -497,7 +497,7 @@ namespace Velviza.Frs.Database
         #endregion SubPlotInfo
 
         #region SubPlot
-        public static SubPlot ToSubPlotRecord(this IDataRecord reader)
+        public static SubPlot ToSubPlotRecord(IDataRecord reader)
         {
             SubPlot subPlot = new SubPlot
                                   {
@@ -527,7 +527,7 @@ namespace Velviza.Frs.Database
         #endregion
 
         #region SystemTraitTemplateInfo
-        public static SystemTraitTemplateInfo ToSystemTraitTemplateInfo(this SqlCeResultSet resultSet)
+        public static SystemTraitTemplateInfo ToSystemTraitTemplateInfo(SqlCeResultSet resultSet)
         {
             var trait = ToTraitRecord(resultSet);
 
@@ -542,7 +542,7 @@ namespace Velviza.Frs.Database
         #endregion SystemTrateTemplateInfo
 
         #region TemplateDetails
-        public static TemplateDetails ToTemplateDetailRecord(this IDataRecord reader)
+        public static TemplateDetails ToTemplateDetailRecord(IDataRecord reader)
         {
             TemplateDetails master = new TemplateDetails();
             object colData = reader["TemplateId"];
@@ -572,7 +572,7 @@ namespace Velviza.Frs.Database
         #endregion TemplateDetails
 
         #region Template
-        public static Template ToTemplateRecord(this IDataRecord reader)
+        public static Template ToTemplateRecord(IDataRecord reader)
         {
             Template nextTemplate = new Template
                                         {
@@ -606,7 +606,7 @@ namespace Velviza.Frs.Database
         #endregion
 
         #region TraitData
-        public static TraitData ToTraitDataRecord(this IDataRecord reader)
+        public static TraitData ToTraitDataRecord(IDataRecord reader)
         {
             TraitData data = new TraitData
                                  {
@@ -647,7 +647,7 @@ namespace Velviza.Frs.Database
         #endregion TraitData
 
         #region Trait
-        public static Trait ToTraitRecord(this IDataRecord reader)
+        public static Trait ToTraitRecord(IDataRecord reader)
         {
             Trait trait = new Trait
                               {
@@ -725,7 +725,7 @@ namespace Velviza.Frs.Database
         #endregion TraitRecord
 
         #region TraitTemplates
-        public static TraitTemplates ToTraitTemplateRecord(this IDataRecord reader)
+        public static TraitTemplates ToTraitTemplateRecord(IDataRecord reader)
         {
             TraitTemplates traitTemplates = new TraitTemplates
                                                 {

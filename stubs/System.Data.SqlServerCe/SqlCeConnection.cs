@@ -26,9 +26,6 @@ public sealed class SqlCeConnection : IDisposable
 
     public ConnectionState State => _sqlite == null ? ConnectionState.Closed : ConnectionState.Open;
 
-    /// <summary>Gets or sets the value of @@IDENTITY: the last identity a result set of this connection inserted.</summary>
-    internal long? LastIdentity { get; set; }
-
     /// <exception cref="SqlCeException">If the file is missing, locked or not a database.</exception>
     public void Open()
     {
@@ -78,18 +75,9 @@ public sealed class SqlCeConnection : IDisposable
     internal static IEnumerable<KeyValuePair<string, object>> Positional(IEnumerable<object> args) =>
         args.Select((value, i) => new KeyValuePair<string, object>("@p" + i, value));
 
-    /// <summary>Runs a statement; after an insert into a table with an identity, keeps @@IDENTITY.</summary>
-    internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters, SqlCeTableSchema insertedInto = null) =>
-        Guard(() =>
-        {
-            using (SqliteCommand command = Prepare(Sqlite, sql, parameters))
-            {
-                int count = command.ExecuteNonQuery();
-                if (insertedInto?.Identity != null)
-                    LastIdentity = LastRowId();
-                return count;
-            }
-        });
+    /// <summary>Runs a statement.</summary>
+    internal int Execute(string sql, IEnumerable<KeyValuePair<string, object>> parameters) =>
+        Guard(() => { using (SqliteCommand command = Prepare(Sqlite, sql, parameters)) return command.ExecuteNonQuery(); });
 
     internal long LastRowId() => (long)Scalar(Sqlite, "SELECT last_insert_rowid()");
 
@@ -119,19 +107,16 @@ public sealed class SqlCeConnection : IDisposable
     internal SqlCeTableSchema GetTable(string name)
     {
         name = name.Trim().Trim('[', ']');
-        List<object[]> columns = Query("SELECT name, type, \"notnull\" OR pk, pk FROM pragma_table_info(@p0)", Positional(new[] { name }), false)
+        List<object[]> columns = Query("SELECT name, type, \"notnull\" OR pk FROM pragma_table_info(@p0)", Positional(new[] { name }), false)
             .Rows.Select(r => r.Values).ToList();
         if (columns.Count == 0)
             return null;
-        var sql = (string)Scalar(Sqlite, "SELECT sql FROM sqlite_master WHERE type = 'table' AND name = @p0 COLLATE NOCASE", name);
         return new SqlCeTableSchema
         {
             Name = name,
             Names = columns.Select(c => (string)c[0]).ToArray(),
             Types = columns.Select(c => (string)c[1]).ToArray(),
-            NotNull = columns.Select(c => (int)c[2] != 0).ToArray(),
-            Identity = sql.IndexOf("AUTOINCREMENT", StringComparison.OrdinalIgnoreCase) < 0 ? null
-                : columns.Where(c => (int)c[3] == 1).Select(c => (string)c[0]).FirstOrDefault()
+            NotNull = columns.Select(c => (int)c[2] != 0).ToArray()
         };
     }
 
@@ -174,5 +159,4 @@ internal sealed class SqlCeTableSchema
     internal string[] Names;
     internal string[] Types;
     internal bool[] NotNull;
-    internal string Identity;
 }

@@ -37,7 +37,6 @@ internal static class SqlCeDialect
     {
         sql = Literal.Replace(sql, DateLiteral);
         sql = Identity.Replace(sql, "INTEGER PRIMARY KEY AUTOINCREMENT");
-        sql = Regex.Replace(sql, @"@@IDENTITY\b", connection.LastIdentity?.ToString(CultureInfo.InvariantCulture) ?? "NULL", Options);
         sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\s*\.\s*COLUMNS\b", "(SELECT m.name COLLATE NOCASE AS TABLE_NAME, p.name COLLATE NOCASE " +
                             "AS COLUMN_NAME FROM sqlite_master AS m JOIN pragma_table_info(m.name) AS p WHERE m.type = 'table')", Options);
 

@@ -82,8 +82,6 @@ public sealed class SqlCeErrorCollection : IEnumerable
         _errors = errors;
     }
 
-    public int Count => _errors.Length;
-
     public SqlCeError this[int index] => _errors[index];
 
     public IEnumerator GetEnumerator() => _errors.GetEnumerator();

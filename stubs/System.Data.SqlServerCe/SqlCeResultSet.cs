@@ -87,7 +87,7 @@ public sealed class SqlCeResultSet : SqlCeDataReader
                                 ? $"INSERT INTO [{_table.Name}] DEFAULT VALUES"
                                 : $"INSERT INTO [{_table.Name}] ({string.Join(", ", set.Select(c => "[" + Names[c] + "]"))}) " +
                                   $"VALUES ({string.Join(", ", set.Select((c, i) => "@p" + i))})",
-                            SqlCeConnection.Positional(set.Select(c => record.Values[c])), _table);
+                            SqlCeConnection.Positional(set.Select(c => record.Values[c])));
         if (options != DbInsertOptions.PositionOnInsertedRow)
             return;
         Current = _connection.Query($"SELECT rowid AS [__rowid], {_selectList} FROM [{_table.Name}] WHERE rowid = @p0",
@@ -139,10 +139,9 @@ public sealed class SqlCeUpdatableRecord
 
     internal bool[] Assigned { get; }
 
-    /// <summary>Gets or sets a column's value, plain or SqlTypes.</summary>
+    /// <summary>Sets a column's value, plain or SqlTypes.</summary>
     public object this[string name]
     {
-        get => Values[SqlCeDialect.Ordinal(_names, name)] ?? DBNull.Value;
         set
         {
             int ordinal = SqlCeDialect.Ordinal(_names, name);

@@ -87,7 +87,7 @@ namespace Velviza.Frs.Database.Tests
                     var rows = new List<string>();
                     using (SqlCeResultSet resultSet = db.ReadTemplateDetails(templateId))
                         while (resultSet.Read())
-                            rows.Add(Fields(resultSet.ToTemplateDetailRecord()));
+                            rows.Add(Fields(ConvertObject.ToTemplateDetailRecord(resultSet)));
                     return string.Join(",", rows);
                 };
 
