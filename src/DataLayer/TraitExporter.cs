@@ -88,14 +88,14 @@ namespace Velviza.FRS.Database.Export
                     foreach (var trait in masterTraitList)
                     {
                         var traitRow = new StringBuilder(100);
-                        traitRow.Append(trait.Name + listSeparator);
-                        traitRow.Append(trait.Description + listSeparator);
+                        traitRow.Append(GetCsvField(trait.Name, listSeparator) + listSeparator);
+                        traitRow.Append(GetCsvField(trait.Description, listSeparator) + listSeparator);
                         traitRow.Append(GetTraitTypeText(trait.Type) + listSeparator);
                         traitRow.Append(trait.Length + listSeparator);
                         traitRow.Append(trait.Precision + listSeparator);
                         traitRow.Append(trait.Repetitive + listSeparator);
-                        traitRow.Append(trait.DataSource + listSeparator);
-                        traitRow.Append(trait.DefaultValue + listSeparator);
+                        traitRow.Append(GetCsvField(trait.DataSource, listSeparator) + listSeparator);
+                        traitRow.Append(GetCsvField(trait.DefaultValue, listSeparator) + listSeparator);
                         traitRow.Append(trait.SystemTrait);
 
                         outputFile.WriteLine(traitRow.ToString());
@@ -133,6 +133,18 @@ namespace Velviza.FRS.Database.Export
                 default:
                     return string.Empty;
             }
+        }
+
+        /// <summary>
+        /// Quotes a field that holds the list separator, a quote or a line break, doubling its quotes.
+        /// </summary>
+        private static string GetCsvField(object value, string listSeparator)
+        {
+            var field = Convert.ToString(value);
+            if (!field.Contains(listSeparator) && field.IndexOfAny(new[] { '"', '\r', '\n' }) < 0)
+                return field;
+
+            return "\"" + field.Replace("\"", "\"\"") + "\"";
         }
 
         private void WriteExportErrorMessageToLog(Exception ex)

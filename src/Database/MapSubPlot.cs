@@ -23,7 +23,6 @@ namespace Velviza.Frs.Database.Data
             {
                 this.SubPlotInfo = subPlotInfo;
                 ContainsSubPlots = true;
-                this.SubPlotsPerPlot = subPlotInfo.MapSize.RangesDeep * subPlotInfo.MapSize.RowsWide;
             }
             else
             {

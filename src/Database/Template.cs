@@ -98,7 +98,7 @@ namespace Velviza.Frs.Database.Data
             {
                 if (value <= 0)
                 {
-                    throw new TemplateException(ResourceFetcher.GetResourceString("NegativeNumberError"));
+                    throw new TemplateException(ResourceFetcher.GetResourceString("ZeroOrNegativeNumberError"));
                 }
                 this._nextSequenceNumber = value;
             }

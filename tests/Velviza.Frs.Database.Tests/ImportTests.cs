@@ -81,6 +81,35 @@ namespace Velviza.Frs.Database.Tests
         }
 
         [Fact]
+        public void RangeRowImportMakesIdentifiersFromTheHeaderAndTakesShortRows()
+        {
+            string folder = NewSystem();
+            string file = Path.Combine(folder, "Short.csv");
+            File.WriteAllText(file, "Range,Row,Entry,Yield\n1,1,7,2.5\n1,2,8\n");
+            var import = new Import { ImportFile = file, MapDatabaseFilePath = Path.Combine(folder, "Short") };
+            import.GetImportFileInfo();
+
+            import.ImportRangeRow(new List<Trait> { new Trait { Name = "Yield", Description = "" } }, null);
+
+            MapDatabase map = FrsDatabase.Instance.Map;
+            map.Connect(import.MapDatabaseFilePath);
+            try
+            {
+                List<Identifier> ids = map.GetIdentifersAsList(false);
+                Assert.Equal(new[] { "Range", "Row", "Entry" }, ids.Select(i => i.DisplayName));
+                Plot second = map.ReadPlotRecord(1, 2);
+                Assert.Equal("8", Text(map, second, ids[2]));
+                Trait yield = map.ReadTraitRecord("Yield");
+                Assert.Equal(2.5, map.ReadTraitDataRecord(map.ReadPlotRecord(1, 1).PlotId, 0, yield.TraitId, SqlDateTime.Null).NumericData.Value);
+                Assert.Null(map.ReadTraitDataRecord(second.PlotId, 0, yield.TraitId, SqlDateTime.Null));
+            }
+            finally
+            {
+                map.Disconnect();
+            }
+        }
+
+        [Fact]
         public void ImportRejectsWrongFilesAndRangeRowFilesWithoutTwoNumberColumns()
         {
             string folder = TestEnvironment.NewFolder();
@@ -128,6 +157,23 @@ namespace Velviza.Frs.Database.Tests
                 Plot topRight = map.ReadPlotRecord(2, 3);
                 Assert.Equal(new[] { "d", "4", "b", "2", "c", "3" },
                              new[] { bottomLeft, topMiddle, topRight }.SelectMany(p => ids.Select(i => Text(map, p, i))));
+            }
+            finally
+            {
+                map.Disconnect();
+            }
+
+            // A cell with fewer values than the first leaves the others empty.
+            File.WriteAllText(Path.Combine(folder, "Short.txt"), "a,1 b\nc,3 d,4\n");
+            import.ImportFile = Path.Combine(folder, "Short.txt");
+            import.MapDatabaseFilePath = Path.Combine(folder, "Short");
+            import.GetImportFileInfo();
+            import.ImportTwoDimensionalMap();
+            map.Connect(import.MapDatabaseFilePath);
+            try
+            {
+                List<Identifier> ids = map.GetIdentifersAsList(false).Skip(2).ToList();
+                Assert.Equal(new[] { "b", "" }, ids.Select(i => Text(map, map.ReadPlotRecord(2, 2), i)));
             }
             finally
             {

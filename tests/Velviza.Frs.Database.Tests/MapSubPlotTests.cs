@@ -14,7 +14,7 @@ namespace Velviza.Frs.Database.Tests
             var view = new MapSubPlot(new Map(new MapSize(6, 8), new PlotPosition(1, 1)) { Type = type }, subPlotInfo);
 
             Assert.Equal(new MapSize(6, rowsShown), view.Map.MapSize);
-            Assert.Equal(new MapSize(6, 1), subPlotInfo.MapSize);
+            Assert.Equal(new MapSize(2, 3), subPlotInfo.MapSize);
             Assert.Equal(6, view.SubPlotsPerPlot);
             Assert.True(view.ContainsSubPlots);
             Assert.False(new MapSubPlot(new Map(), null).ContainsSubPlots);
@@ -30,7 +30,7 @@ namespace Velviza.Frs.Database.Tests
             Assert.Equal(new PlotPosition(4, 3), map.StartPlotPosition);
             Assert.Equal(new MapSize(6, 9), map.MapSize);
             Assert.Equal(new PlotPosition(1, 4), subPlotInfo.StartPlotPosition);
-            Assert.Equal(new MapSize(5, 1), subPlotInfo.MapSize);
+            Assert.Equal(new MapSize(5, 3), subPlotInfo.MapSize);
             view.SubPlotsPerPlot = 4;
             Assert.Equal(new MapSize(4, 1), subPlotInfo.MapSize);
         }

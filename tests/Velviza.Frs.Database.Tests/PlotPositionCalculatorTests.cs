@@ -48,6 +48,7 @@ namespace Velviza.Frs.Database.Tests
             Assert.Equal(new PlotPosition(2, 3), calculator.GetSubPlotPhysicalPosition(new PlotPosition(3, 5)));
             map.Type = Map.MapType.PlotId;
             Assert.Equal(new PlotPosition(3, 2), calculator.GetPlotDisplayPosition(new PlotPosition(3, 2)));
+            Assert.Equal(new PlotPosition(3, 2), calculator.GetPlotPhysicalPosition(new PlotPosition(3, 2)));
         }
 
         [Fact]

@@ -76,5 +76,16 @@ namespace Velviza.Frs.Database.Tests
         {
             Assert.Equal(duplicate, Loaded().IsDuplicate(Loaded(id, name)));
         }
+
+        [Fact]
+        public void UnsavedSubMapsAreResetAndTellApartByName()
+        {
+            var subMap = new SubMap { Name = "North" };
+            subMap.CleanData();
+            subMap.Name = "South";
+            subMap.ResetData();
+            Assert.Equal("North", subMap.Name);
+            Assert.False(subMap.IsDuplicate(new SubMap { Name = "South" }));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Velviza.Frs.Database.Data;
@@ -43,11 +44,19 @@ namespace Velviza.Frs.Database.Tests
         [Fact]
         public void ImportMasterTraitsReplacesTheSystemTraitsWithTheFilesOnes()
         {
-            ImportTests.NewSystem();
+            string folder = ImportTests.NewSystem();
             SystemDb.AddTraitRecord(new Trait { Name = "Old", Description = "" });
             var import = new Import { Type = Import.ImportType.MasterTraits, ImportFile = ImportTests.DataFile("Traits30.csv") };
             import.GetImportFileInfo();
             import.ImportMasterTraits();
+            Assert.Equal(Traits30, MasterTraits());
+
+            // A file with a bad line leaves the traits as they were.
+            string bad = Path.Combine(folder, "Bad.csv");
+            File.WriteAllText(bad, Header30 + "A,a,TEXT,five,0,False,Keyboard,x,False\n");
+            import.ImportFile = bad;
+            import.GetImportFileInfo();
+            Assert.Throws<FormatException>(() => import.ImportMasterTraits());
             Assert.Equal(Traits30, MasterTraits());
 
             import.ImportFile = ImportTests.DataFile("Traits21.csv");
@@ -91,9 +100,26 @@ namespace Velviza.Frs.Database.Tests
         {
             string file = Path.Combine(ImportTests.NewSystem(), "Traits.csv");
             File.WriteAllText(file, content);
+            SystemDb.AddTraitRecord(new Trait { Name = "Old", Description = "" });
             Exception ex = Record.Exception(() => new TraitImporter(file).Import(SystemDb));
             Assert.IsType(message.StartsWith("Error") ? typeof(TraitImportException) : typeof(BadFileTypeException), ex);
             Assert.Equal(message, ex.Message);
+            Assert.Equal("Old", Assert.Single(SystemDb.GetMasterTraitRecordsAsList()).Name);
+        }
+
+        [Theory]
+        [InlineData("FILECREATED: 01.02.2024\nName;Description\nA;a;NUMBER;5;1;False;Keyboard;2,5;False\n\nB;b;TEXT;5;0;False;Keyboard;x;False\n")]
+        [InlineData("A;a;NUMBER;5;2,5;Keyboard;no\n\nB;b;TEXT;5;x;Keyboard;no\n")]
+        public void TraitImporterReadsPastBlankLinesAndNumbersInItsCulture(string content)
+        {
+            string file = Path.Combine(ImportTests.NewSystem(), "Traits.csv");
+            File.WriteAllText(file, content);
+
+            new TraitImporter(file, new CultureInfo("de-DE")).Import(SystemDb);
+
+            List<Trait> traits = SystemDb.GetMasterTraitRecordsAsList();
+            Assert.Equal(new[] { "A", "B" }, traits.Select(t => t.Name));
+            Assert.Equal(2.5, Convert.ToDouble(traits[0].DefaultValue));
         }
 
         [Fact]
@@ -114,6 +140,17 @@ namespace Velviza.Frs.Database.Tests
 
             new TraitImporter(exporter.FullOutputPath).Import(SystemDb);
             Assert.Equal(before, MasterTraits());
+        }
+
+        [Fact]
+        public void ExportQuotesFieldsThatHoldTheSeparatorOrAQuote()
+        {
+            var exporter = new TraitExporter(SystemDb, "Traits", ImportTests.NewSystem());
+            SystemDb.AddTraitRecord(new Trait { Name = "Notes", Description = "Tall, \"green\"", Type = Trait.TraitType.String, Length = 5, DefaultValue = "a,b" });
+
+            exporter.ExportTraits();
+
+            Assert.Equal("Notes,\"Tall, \"\"green\"\"\",TEXT,5,0,False,Keyboard,\"a,b\",False", File.ReadAllLines(exporter.FullOutputPath)[2]);
         }
 
         [Fact]

@@ -98,9 +98,12 @@ namespace Velviza.Frs.Database.Data
                     var matchPattern = string.Format("^({0}0*|0*){1}",
                                         Regex.Escape(decimalNeg),
                                         Regex.Escape(decimalSep));
-                    dflt = Regex.Replace(dflt, matchPattern, string.Empty, RegexOptions.Compiled);
-                    dflt = dflt.Replace(decimalSep, string.Empty);
-                    dflt = dflt.Replace(decimalNeg, string.Empty);
+                    if (Type != TraitType.String)
+                    {
+                        dflt = Regex.Replace(dflt, matchPattern, string.Empty, RegexOptions.Compiled);
+                        dflt = dflt.Replace(decimalSep, string.Empty);
+                        dflt = dflt.Replace(decimalNeg, string.Empty);
+                    }
 
                     //Test for lengh constraint violation
                     if (dflt.Length > value)

@@ -177,7 +177,7 @@ namespace Velviza.Frs.Database.Data
 			if (_cleanData[2] != null)
 				CurrentNavigationId = ((int)_cleanData[2]);
 			if (_cleanData[3] != null)
-				DatabaseId = ((int)_cleanData[3]);
+				_subMapId = ((int)_cleanData[3]);
 			if (_cleanData[4] != null)
 				StartPlotPosition = new PlotPosition(((PlotPosition)_cleanData[4]).Range, ((PlotPosition)_cleanData[4]).Row);
 			if (_cleanData[5] != null)
@@ -189,7 +189,7 @@ namespace Velviza.Frs.Database.Data
 
 		public bool IsDuplicate(SubMap dataItem)
 		{
-			if ((dataItem.Name == Name) || (dataItem.DatabaseId == DatabaseId))
+			if ((dataItem.Name == Name) || (DatabaseId != 0 && dataItem.DatabaseId == DatabaseId))
 				return true;
 
 			return false;

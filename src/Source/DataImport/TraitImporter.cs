@@ -78,14 +78,6 @@ namespace Velviza.Frs.Database.DataImport
 
 			CsvFileFormat csvFileFormat;
 
-			//Clear existing traits
-			var masterTraits = systemDatabase.GetMasterTraitRecordsAsList();
-			masterTraits.ForEach(m => systemDatabase.DeleteMasterTraitsRecord(m.TraitId));
-
-			//Clear existing templates
-			var masterTemplates = systemDatabase.GetMasterTemplateRecordsAsList();
-			masterTemplates.ForEach(m => systemDatabase.DeleteMasterTemplatesRecord(m.TemplateId));
-
 			var traitLines = new List<TraitLine>();
 
 			using (var fs = new FileStream(InputFilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
@@ -111,7 +103,7 @@ namespace Velviza.Frs.Database.DataImport
 						lineNumber = 1;
 					}
 
-					while (!string.IsNullOrEmpty(line))
+					while (line != null)
 					{
 						line = line.Trim();
 						if (!String.IsNullOrEmpty(line))
@@ -138,6 +130,14 @@ namespace Velviza.Frs.Database.DataImport
 				}
 				traits.Add(trait);
 			}
+
+			//Clear existing traits
+			var masterTraits = systemDatabase.GetMasterTraitRecordsAsList();
+			masterTraits.ForEach(m => systemDatabase.DeleteMasterTraitsRecord(m.TraitId));
+
+			//Clear existing templates
+			var masterTemplates = systemDatabase.GetMasterTemplateRecordsAsList();
+			masterTemplates.ForEach(m => systemDatabase.DeleteMasterTemplatesRecord(m.TemplateId));
 
 			foreach (Frs.Database.Data.Trait trait in traits)
 			{
@@ -190,7 +190,7 @@ namespace Velviza.Frs.Database.DataImport
 					throw new TraitImportException(String.Format("Error on line {0}: The length field value must be a positive integer.", traitLine.LineNumber));
 				}
 			}
-			catch (FormatException)
+			catch (Exception ex) when (ex is FormatException || ex is OverflowException)
 			{
 				throw new TraitImportException(String.Format("Error on line {0}: The length field value must be a positive integer.", traitLine.LineNumber));
 			}
@@ -213,7 +213,7 @@ namespace Velviza.Frs.Database.DataImport
 		            {
 		                try
 		                {
-		                    defaultValue = Double.Parse(defaultValueString);
+		                    defaultValue = Double.Parse(defaultValueString, InputCultureInfo);
 		                }
 		                catch (FormatException)
 		                {
@@ -346,7 +346,7 @@ namespace Velviza.Frs.Database.DataImport
 					throw new TraitImportException(String.Format("Error on line {0}: The length field value must be a positive integer.", traitLine.LineNumber));
 				}
 			}
-			catch (FormatException)
+			catch (Exception ex) when (ex is FormatException || ex is OverflowException)
 			{
 				throw new TraitImportException(String.Format("Error on line {0}: The length field value must be a positive integer.", traitLine.LineNumber));
 			}
@@ -404,7 +404,7 @@ namespace Velviza.Frs.Database.DataImport
                     {
                         try
                         {
-                            defaultValue = Double.Parse(defaultValueString);
+                            defaultValue = Double.Parse(defaultValueString, InputCultureInfo);
                         }
                         catch (FormatException)
                         {
@@ -488,6 +488,7 @@ namespace Velviza.Frs.Database.DataImport
 
         private CsvFileFormat GetFileFormat(string line)
         {
+            if (line == null) { return CsvFileFormat.UnknownFormat; }
             var traitFields = line.Split(InputCultureInfo.TextInfo.ListSeparator[0]);
             if (line.StartsWith("FILECREATED")) { return CsvFileFormat.New30Format; }
             if (traitFields.Length != 7) { return CsvFileFormat.UnknownFormat; }

@@ -175,9 +175,7 @@ namespace Velviza.Frs.Database.DataImport
 
         public void ImportMasterTraits()
         {
-            var traits = _mapDatabase.System.GetMasterTraitRecordsAsList();
-            traits.ForEach(m => _mapDatabase.System.DeleteMasterTraitsRecord(m.TraitId));
-
+            var newTraits = new List<Trait>();
             for (var i = 2; i < _lines.Count; i++)
             {
                 var currentLine = _lines[i].Split(Separator.ToCharArray());
@@ -193,8 +191,12 @@ namespace Velviza.Frs.Database.DataImport
                     DefaultValue = currentLine[7],
                     SystemTrait = bool.Parse(currentLine[8])
                 };
-                _mapDatabase.System.AddTraitRecord(trait);
+                newTraits.Add(trait);
             }
+
+            var traits = _mapDatabase.System.GetMasterTraitRecordsAsList();
+            traits.ForEach(m => _mapDatabase.System.DeleteMasterTraitsRecord(m.TraitId));
+            newTraits.ForEach(t => _mapDatabase.System.AddTraitRecord(t));
         }
 
         public void ImportRangeRow(List<Trait> traits, List<Identifier> identifiers)
@@ -233,7 +235,7 @@ namespace Velviza.Frs.Database.DataImport
                     foreach (var trait in traits)
                     {
                         var index = _header.IndexOf(trait.Name);
-                        if (index == _rangeIndex || index == _rowIndex)
+                        if (index == _rangeIndex || index == _rowIndex || index < 0 || index > currentLine.Length - 1)
                             continue;
                         var value = currentLine[index];
                         if (string.IsNullOrEmpty(value))
@@ -255,7 +257,7 @@ namespace Velviza.Frs.Database.DataImport
             {
                 ErrorLogger.WriteErrorToLog("Unable to find Range identifier record in database.");
             }
-            else
+            else if (identifiers != null && identifiers.Exists(id => id.Name.Equals("Range")))
             {
                 var index = identifiers.FindIndex(id => id.Name.Equals("Range"));
                 identifier.DisplayName = identifiers[index].DisplayName;
@@ -265,7 +267,7 @@ namespace Velviza.Frs.Database.DataImport
             identifier = _mapDatabase.Map.ReadIdentifierRecord(RowDatabaseID);
             if (identifier == null)
                 ErrorLogger.WriteErrorToLog("Unable to find row identifier record in database.");
-            else
+            else if (identifiers != null && identifiers.Exists(id => id.Name.Equals("Row")))
             {
                 var index = identifiers.FindIndex(id => id.Name.Equals("Row"));
                 identifier.DisplayName = identifiers[index].DisplayName;
@@ -276,24 +278,26 @@ namespace Velviza.Frs.Database.DataImport
 
         public void ImportTwoDimensionalMap()
         {
-            _mapDatabase.CreateNewMap(MapDatabaseFilePath, MapInfo, false);
-            var identifierTraits = new List<Identifier>();
-            var index = 1;
-            foreach (var header in Headers.Where(header => (header != "Range")
-                                                                  &&
-                                                                  (header != "Row")))
+            try
             {
-                var identifier = new Identifier
+                _mapDatabase.CreateNewMap(MapDatabaseFilePath, MapInfo, false);
+                var identifierTraits = new List<Identifier>();
+                var index = 1;
+                foreach (var header in Headers.Where(header => (header != "Range")
+                                                                      &&
+                                                                      (header != "Row")))
                 {
-                    DisplayName = header,
-                    Name = header,
-                    SortOrder = index + 2,
-                    Type = Identifier.IdentifierType.String
-                };
-                identifier.DatabaseId = _mapDatabase.Map.AddIdentifierRecord(identifier);
-                identifierTraits.Add(identifier);
-                index++;
-            }
+                    var identifier = new Identifier
+                    {
+                        DisplayName = header,
+                        Name = header,
+                        SortOrder = index + 2,
+                        Type = Identifier.IdentifierType.String
+                    };
+                    identifier.DatabaseId = _mapDatabase.Map.AddIdentifierRecord(identifier);
+                    identifierTraits.Add(identifier);
+                    index++;
+                }
 
                 for (var currentRange = 0; currentRange < _lines.Count; currentRange++)
                 {
@@ -324,8 +328,12 @@ namespace Velviza.Frs.Database.DataImport
                         }
                     }
                 }
+            }
+            finally
+            {
                 _mapDatabase.Map.Disconnect();
             }
+        }
 
         private void AutoDetermine2DTraits(int rangesDeep, int rowsWide)
         {
@@ -349,7 +357,7 @@ namespace Velviza.Frs.Database.DataImport
                 for (var currentRow = 0; currentRow < rowsWide; currentRow++)
                 {
                     var currentLine = currentRangeLine[currentRow].Split(Separator.ToCharArray());
-                    for (var i = 0; i < identifierArraySize; i++)
+                    for (var i = 0; i < identifierArraySize && i < currentLine.Length; i++)
                     {
                         var currentName = _header[i + 2];
                         var type = typeDetermine.DetermineType(currentLine[i]);

@@ -70,6 +70,9 @@ namespace Velviza.FRS.Database.Cache
         /// <returns>The physical position of a plot in the trial.</returns>
         public PlotPosition GetPlotPhysicalPosition(PlotPosition displayPosition)
         {
+            if(_map.Type != Map.MapType.RangeRow && _map.Type != Map.MapType.FourRow)
+                return new PlotPosition(displayPosition.Range, displayPosition.Row);
+
             if(_map.RangeIncrement == 0)
                 throw new DivideByZeroException("Map Range Inrement can not be zero.");
 
