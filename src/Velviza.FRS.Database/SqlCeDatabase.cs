@@ -152,6 +152,8 @@ namespace Velviza.Frs.Database
                 foreach (string command in commandList)
                 {
                     _command.CommandText = command;
+                    if (reader != null)
+                        reader.Dispose();
                     reader = _command.ExecuteReader();
                 }
             }
@@ -189,6 +191,8 @@ namespace Velviza.Frs.Database
                 foreach (string command in commandList)
                 {
                     _command.CommandText = command;
+                    if (reader != null)
+                        reader.Dispose();
                     reader = _command.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
                 }
             }
@@ -226,6 +230,8 @@ namespace Velviza.Frs.Database
                 foreach (string command in commandList)
                 {
                     _command.CommandText = command;
+                    if (reader != null)
+                        reader.Dispose();
                     reader = _command.ExecuteResultSet(ResultSetOptions.Scrollable);
                 }
             }

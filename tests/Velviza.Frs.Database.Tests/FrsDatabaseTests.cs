@@ -52,6 +52,23 @@ namespace Velviza.Frs.Database.Tests
         }
 
         [Fact]
+        public void CopyMasterTemplateToMapDatabaseThrowsWhenTheSystemTemplateCannotBeRead()
+        {
+            _frs.CreateNewMap(Path.Combine(_folder, "Copy.sdf"), NewMap("Copy", "c"), false);
+            using (var connection = new SqlCeConnection("Data Source = " + _frs.System.DatabasePath))
+            {
+                connection.Open();
+                using (SqlCeCommand command = connection.CreateCommand())
+                {
+                    command.CommandText = "DROP TABLE MasterTemplates";
+                    command.ExecuteNonQuery();
+                }
+            }
+
+            Assert.ThrowsAny<DatabaseException>(() => _frs.CopyMasterTemplateToMapDatabase(1));
+        }
+
+        [Fact]
         public void CopyMasterTemplateToMapDatabaseCopiesTraitsInSortOrder()
         {
             int count = _frs.System.AddTraitRecord(new Trait { Name = "Count", Description = "c", Type = Trait.TraitType.Int, Length = 3 });

@@ -189,6 +189,9 @@ namespace Velviza.Frs.Database.Tests
             Assert.Equal(9, db.ReadIdentifierDataRecord(otherPlotId, subPlotId, entryId).NumericData.Value);
             Assert.Equal(9, db.ReadFirstIdentifierDataInPlot(otherPlotId, subPlotId).NumericData.Value);
             Assert.Null(db.ReadNextIdentifierDataInPlot());
+            int secondSubPlotId = db.AddSubPlotRecord(new SubPlot(At(1, 2)) { PlotId = otherPlotId, DisplayPlotPosition = At(1, 2) });
+            db.SavePlotIdentifierData(new PlotKey(otherPlotId, secondSubPlotId), new IdentifierData { IdentifierId = entryId, NumericData = 4 });
+            Assert.Equal(4, db.ReadIdentifierDataRecord(otherPlotId, secondSubPlotId, entryId).NumericData.Value);
 
             db.DeleteIdentifierData(entry);
             db.DeleteIdentifierData(new IdentifierData { PlotId = otherPlotId, SubPlotId = subPlotId, IdentifierId = entryId });
@@ -212,6 +215,10 @@ namespace Velviza.Frs.Database.Tests
             Assert.Equal(records, ids.Count);
             Assert.Equal(new string('a', Math.Min(200, length)), db.ReadStringDataRecord(firstId).Data);
             Assert.Equal(text, db.GetStringData(firstId));
+            StringData first = db.ReadStringDataRecord(firstId);
+            first.Data = "z";
+            db.UpdateStringData(first);
+            Assert.Equal("z" + text.Substring(Math.Min(200, length)), db.GetStringData(firstId));
             db.DeleteStringData(firstId);
             Assert.All(ids, id => Assert.Null(db.ReadStringDataRecord(id)));
             db.Disconnect();

@@ -31,7 +31,7 @@ namespace Velviza.Frs.Database.Tests
             {
                 new object[] { 7, new DateTime(2020, 5, 1, 8, 30, 0), "Merlot" }, new object[] { 8, new DateTime(2020, 5, 2), "merlot" },
                 new object[] { 70, new DateTime(2021, 5, 1), "Merlot Noir" }, new object[] { 7.5, new DateTime(2020, 5, 1), "Mer" },
-                new object[] { 9, new DateTime(2020, 1, 5), LongText }, new object[] { 7, new DateTime(2020, 6, 1), LongText + "!" },
+                new object[] { null, null, LongText }, new object[] { 7, new DateTime(2020, 6, 1), LongText + "!" },
             };
             for (int k = 0; k < values.Length; k++)
             {
@@ -45,7 +45,7 @@ namespace Velviza.Frs.Database.Tests
                         data.StringDataId = map.AddStringData((string)value);
                     else if (value is DateTime)
                         data.DateData = (DateTime)value;
-                    else
+                    else if (value != null)
                         data.NumericData = Convert.ToDouble(value);
                     map.AddIdentifierDataRecord(data);
                 }
@@ -141,6 +141,56 @@ namespace Velviza.Frs.Database.Tests
             Assert.True(returned.Wait(10000));
             Assert.False(SpinWait.SpinUntil(() => { lock (completed) return completed.Count > 1; }, 500));
             Assert.False(searcher.SearchInProgress);
+        }
+
+        [Fact]
+        public void AHandlerThatStopsAndStartsAgainKeepsTheNewSearchRunning()
+        {
+            var gate = new ManualResetEventSlim();
+            var search = new IdentifierSearch((identifierId, key) =>
+            {
+                if ((int)key == 6)
+                    gate.Wait();
+                return new List<PlotPosition> { new PlotPosition((int)key, 1) };
+            });
+            var first = new SearchParameters(3, 5, typeof(int));
+            var second = new SearchParameters(3, 6, typeof(int));
+            var searcher = new ThreadedSearcher();
+            var completed = new List<PlotSearchCompletedEventArgs>();
+            searcher.SearchCompleted += (sender, e) =>
+            {
+                lock (completed) completed.Add(e);
+                if (e.SearchParameters == first)
+                {
+                    searcher.Stop();
+                    searcher.Start(search, second);
+                }
+            };
+
+            searcher.Start(search, first);
+
+            Assert.True(SpinWait.SpinUntil(() => { lock (completed) return completed.Count > 0; }, 10000));
+            Assert.False(SpinWait.SpinUntil(() => !searcher.SearchInProgress, 500));
+            Assert.False(Assert.Single(completed).SearchCanceled);
+            gate.Set();
+            Assert.True(SpinWait.SpinUntil(() => !searcher.SearchInProgress, 10000));
+            Assert.Equal(2, completed.Count);
+            Assert.Same(second, completed[1].SearchParameters);
+            Assert.Equal("6,1", Positions(completed[1].PlotPositions));
+        }
+
+        [Fact]
+        public void ASearchThatFailsEndsAsCancelled()
+        {
+            var searcher = new ThreadedSearcher();
+            var completed = new List<PlotSearchCompletedEventArgs>();
+            searcher.SearchCompleted += (sender, e) => { lock (completed) completed.Add(e); };
+
+            searcher.Start(new IdentifierSearch((identifierId, key) => { throw new InvalidOperationException("lost"); }),
+                           new SearchParameters(3, 5, typeof(int)));
+
+            Assert.True(SpinWait.SpinUntil(() => !searcher.SearchInProgress, 10000));
+            Assert.True(Assert.Single(completed).SearchCanceled);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Velviza.Frs.Database.Data;
 using Velviza.Frs.Database.Exceptions;
 using Xunit;
@@ -35,6 +37,20 @@ namespace Velviza.Frs.Database.Tests
             Assert.Equal("Test", SystemData.Instance.CurrentMapName);
             Assert.Equal(SystemData.DateFormat.MonthDayYear, SystemData.Instance.CurrentDateFormat);
             Assert.True(File.Exists(_path));
+        }
+
+        [Fact]
+        public void ADirectoryMissingFromTheFileFallsBackToItsDefault()
+        {
+            File.Delete(_path);
+            SystemData.DisposeInstance();
+            string defaultFolder = SystemData.Instance.MapDirectory;
+            XDocument saved = XDocument.Load(_path);
+            saved.Root.Elements().Where(e => e.Name.LocalName == "MapDirectory").Remove();
+            saved.Save(_path);
+            SystemData.DisposeInstance();
+
+            Assert.Equal(defaultFolder, SystemData.Instance.MapDirectory);
         }
 
         [Fact]

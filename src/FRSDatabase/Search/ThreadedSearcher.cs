@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Velviza.Frs.Database.Data;
+using Velviza.FRS.Logger;
 
 namespace Velviza.Frs.Database.Search
 {
     public class ThreadedSearcher : IThreadedSearcher
     {
+        private readonly object _threadLock = new object();
         private IPlotSearcher _searcher;
         private SearchParameters _parameters;
         private Thread _thread;
@@ -15,25 +17,49 @@ namespace Velviza.Frs.Database.Search
 
         private void RunThread()
         {
-            IList<PlotPosition> positions = _searcher.FindPlots(_parameters);
-
-            // Drops the results of a search that was stopped or started again.
-            if (_thread != Thread.CurrentThread)
+            IList<PlotPosition> positions = null;
+            var searchFailed = false;
+            try
             {
-                return;
+                positions = _searcher.FindPlots(_parameters);
+            }
+            catch (Exception ex)
+            {
+                // A search that fails ends as a cancelled one.
+                ErrorLogger.WriteErrorToLog(ex.GetType().ToString(), ex.Message, ex.StackTrace);
+                searchFailed = true;
+            }
+
+            SearchType searchType;
+            SearchParameters searchParameters;
+            lock (_threadLock)
+            {
+                // Drops the results of a search that was stopped or started again.
+                if (_thread != Thread.CurrentThread)
+                {
+                    return;
+                }
+
+                searchType = _searcher.SearchType;
+                searchParameters = _parameters;
+                _resultsPushed = true;
             }
 
             // Call delegate.
             if (SearchCompleted != null)
             {
-                SearchCompleted(this, new PlotSearchCompletedEventArgs(positions, _searcher.SearchType,
-                                                                       _parameters, false));
+                SearchCompleted(this, new PlotSearchCompletedEventArgs(positions, searchType,
+                                                                       searchParameters, searchFailed));
             }
 
-            _resultsPushed = true;
-
             // Flags searching complete if not already called on the main thread.
-            SearchInProgress = false;
+            lock (_threadLock)
+            {
+                if (_thread == Thread.CurrentThread)
+                {
+                    SearchInProgress = false;
+                }
+            }
         }
 
         public void Start(IPlotSearcher plotSearcher, SearchParameters searchParameters)
@@ -48,28 +74,38 @@ namespace Velviza.Frs.Database.Search
                 throw new ArgumentNullException("searchParameters", "The search parameters cannot be null.");
             }
 
-            _searcher = plotSearcher;
-            _parameters = searchParameters;
-            _resultsPushed = false;
+            lock (_threadLock)
+            {
+                _searcher = plotSearcher;
+                _parameters = searchParameters;
+                _resultsPushed = false;
 
-            // Create prime searchign thread.
-            _thread = new Thread(RunThread) {Name = "Threaded Search Thread", IsBackground = true};
+                // Create prime searchign thread.
+                _thread = new Thread(RunThread) {Name = "Threaded Search Thread", IsBackground = true};
 
-            // Indicate searching is in progress.
-            SearchInProgress = true;
+                // Indicate searching is in progress.
+                SearchInProgress = true;
 
-            // Start thread.
-            _thread.Start();
+                // Start thread.
+                _thread.Start();
+            }
         }
 
         public void Stop()
         {
-            // Thread.Abort is not supported on .NET: the search thread runs on and drops its results.
-            _thread = null;
+            bool searchCancelled;
+            lock (_threadLock)
+            {
+                // Only a search still running is cancelled.
+                searchCancelled = _thread != null && !_resultsPushed;
 
-            SearchInProgress = false;
+                // Thread.Abort is not supported on .NET: the search thread runs on and drops its results.
+                _thread = null;
 
-            if (!_resultsPushed && SearchCompleted != null)
+                SearchInProgress = false;
+            }
+
+            if (searchCancelled && SearchCompleted != null)
             {
                 SearchCompleted(this, new PlotSearchCompletedEventArgs(null, _searcher.SearchType,
                                                                        _parameters, true));

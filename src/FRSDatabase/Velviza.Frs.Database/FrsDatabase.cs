@@ -256,21 +256,22 @@ namespace Velviza.Frs.Database
             {
                 ErrorLogger.WriteErrorToLog("Unable to read master template by id {0}", templateId);
                 ErrorLogger.WriteErrorToLog(e.ExceptionName, e.Message, e.StackTrace);                
+                throw;
             }
             if (systemTemplate != null)
             {
                 // check to see if it already exists
                 try
                 {
-                    SqlCeResultSet templateResultSet = Map.ReadTemplate(systemTemplate.Name);
-                    rtn = templateResultSet.ReadFirst();
-
-                    if (rtn)
+                    using (SqlCeResultSet templateResultSet = Map.ReadTemplate(systemTemplate.Name))
                     {
-                        mapTemplateId = templateResultSet.GetInt32(0);
-                    }
+                        rtn = templateResultSet.ReadFirst();
 
-                    templateResultSet.Dispose();
+                        if (rtn)
+                        {
+                            mapTemplateId = templateResultSet.GetInt32(0);
+                        }
+                    }
                 }
                 catch (RecordNotFoundException)
                 {
@@ -336,7 +337,7 @@ namespace Velviza.Frs.Database
             MapInfo mapInfo;
             try
             {
-                mapInfo = _frsDatabase.System.ReadMapInfoRecord(mapName);
+                mapInfo = System.ReadMapInfoRecord(mapName);
 
             }
             catch (DatabaseException)
@@ -358,7 +359,7 @@ namespace Velviza.Frs.Database
                 if (File.Exists(mapInfo.Path))
                 {
                     //close connection to map database to allow it to be deleted.
-                    _frsDatabase.Map.Disconnect();
+                    Map.Disconnect();
 
                     // Delete the map
                     File.Delete(mapInfo.Path);
@@ -414,7 +415,7 @@ namespace Velviza.Frs.Database
             // Remove the map's info record
             try
             {
-                _frsDatabase.System.DeleteMapInfoRecord(mapName);
+                System.DeleteMapInfoRecord(mapName);
             }
             catch (DatabaseException)
             {
@@ -434,63 +435,64 @@ namespace Velviza.Frs.Database
         private void CopyAllTraits(int systemTemplateId, int mapTemplateId)
         {
             // get traits
-            SqlCeResultSet traitResultSet = System.ReadTemplateDetails(systemTemplateId);
-            while(traitResultSet.Read())
+            using (SqlCeResultSet traitResultSet = System.ReadTemplateDetails(systemTemplateId))
             {
-                var trait = System.ReadMasterTraitById(traitResultSet.GetInt32(1));
-                var newTrait = new Trait
-                                {
-                                    DataSource = trait.DataSource,
-                                    Length = trait.Length,
-                                    DefaultValue = trait.DefaultValue,
-                                    Description = trait.Description,
-                                    Name = trait.Name,
-                                    Precision = trait.Precision,
-                                    Repetitive = trait.Repetitive,
-                                    SystemTrait = trait.SystemTrait,
-                                    Type = trait.Type
-                                };
-                try
+                while(traitResultSet.Read())
                 {
-                    newTrait.TraitId = Map.AddTraitRecord(newTrait);
-                }
-                catch (DuplicateRecordException)
-                {
-                    newTrait = Map.ReadTraitRecord(newTrait.Name);
-                }
+                    var trait = System.ReadMasterTraitById(traitResultSet.GetInt32(1));
+                    var newTrait = new Trait
+                                    {
+                                        DataSource = trait.DataSource,
+                                        Length = trait.Length,
+                                        DefaultValue = trait.DefaultValue,
+                                        Description = trait.Description,
+                                        Name = trait.Name,
+                                        Precision = trait.Precision,
+                                        Repetitive = trait.Repetitive,
+                                        SystemTrait = trait.SystemTrait,
+                                        Type = trait.Type
+                                    };
+                    try
+                    {
+                        newTrait.TraitId = Map.AddTraitRecord(newTrait);
+                    }
+                    catch (DuplicateRecordException)
+                    {
+                        newTrait = Map.ReadTraitRecord(newTrait.Name);
+                    }
 
-                //construct trait template data
-                TraitTemplates traitTemplate = new TraitTemplates();
-                if (newTrait.Repetitive)
-                {
-                    traitTemplate.RepId = DateTime.Now.Date;
-                }
-                else
-                {
-                    traitTemplate.RepId = SqlDateTime.Null;
-                }
-
-                traitTemplate.TemplateId = mapTemplateId;
-                traitTemplate.TraitId = newTrait.TraitId;
-                traitTemplate.SortOrder = traitResultSet.GetInt32(2);
-                traitTemplate.Visible = true;
-                traitTemplate.Editable = true;
-
-                //add trait template record to map
-                try
-                {
-                    Map.AddTraitTemplateRecord(traitTemplate);
-
+                    //construct trait template data
+                    TraitTemplates traitTemplate = new TraitTemplates();
                     if (newTrait.Repetitive)
                     {
-                        DisableAllOtherRepetitiveDates(traitTemplate);
+                        traitTemplate.RepId = DateTime.Now.Date;
+                    }
+                    else
+                    {
+                        traitTemplate.RepId = SqlDateTime.Null;
+                    }
+
+                    traitTemplate.TemplateId = mapTemplateId;
+                    traitTemplate.TraitId = newTrait.TraitId;
+                    traitTemplate.SortOrder = traitResultSet.GetInt32(2);
+                    traitTemplate.Visible = true;
+                    traitTemplate.Editable = true;
+
+                    //add trait template record to map
+                    try
+                    {
+                        Map.AddTraitTemplateRecord(traitTemplate);
+
+                        if (newTrait.Repetitive)
+                        {
+                            DisableAllOtherRepetitiveDates(traitTemplate);
+                        }
+                    }
+                    catch (DuplicateRecordException)
+                    {                    
                     }
                 }
-                catch (DuplicateRecordException)
-                {                    
-                }
             }
-            traitResultSet.Dispose();
         }
 
         /// <summary>

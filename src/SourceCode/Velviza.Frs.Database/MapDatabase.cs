@@ -107,7 +107,7 @@ namespace Velviza.FRS.Database
                                          "DateData DATETIME," +
                                          "StringDataId INT " +
                                          ")",
-                                         "CREATE UNIQUE INDEX " + IdentifierDataIndexPlot + " ON " +
+                                         "CREATE INDEX " + IdentifierDataIndexPlot + " ON " +
                                          IdentifierDataTableName + "(PlotId,IdentId)",
                                          "CREATE UNIQUE INDEX " + IdentifierDataIndexSubPlot + " ON " +
                                          IdentifierDataTableName + "(PlotId,SubPlotId,IdentId)"
@@ -1055,9 +1055,8 @@ namespace Velviza.FRS.Database
                                                               });
          if (_traitDataResultSet == null)
             return;
-         if (!_traitDataResultSet.Read())
-            return;
-         _traitDataResultSet.Delete();
+         if (_traitDataResultSet.Read())
+            _traitDataResultSet.Delete();
          _traitDataResultSet.Dispose();
          _traitDataResultSet = null;
       }
@@ -1113,14 +1112,19 @@ namespace Velviza.FRS.Database
          }
          else
          {
-            condition = string.Format("TraitId = {0} AND TemplateId = {1} AND RepId = '{2}'",
-                                             traitTemplate.TraitId, traitTemplate.TemplateId, traitTemplate.RepId.Value.ToShortDateString());
+            condition = string.Format("TraitId = {0} AND TemplateId = {1} AND RepId = @repId",
+                                             traitTemplate.TraitId, traitTemplate.TemplateId);
          }
          string selectString = string.Format("Delete FROM {0} WHERE {1}", TraitTemplatesTableName, condition);
 
          if (_traitTemplatesResultSet != null)
             _traitTemplatesResultSet.Dispose();
-         _traitTemplatesResultSet = ExecuteQueryOnDatabaseResultSet(_connection, new[] { selectString });
+         using (SqlCeCommand cmd = CreateCommand(_connection))
+         {
+            cmd.CommandText = selectString;
+            cmd.Parameters.Add("@repId", traitTemplate.RepId);
+            _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+         }
          _traitTemplatesResultSet.Dispose();
          _traitTemplatesResultSet = null;
       }
@@ -1564,8 +1568,8 @@ namespace Velviza.FRS.Database
          ReadStringData(newStringData.StringDataId);
          if ((_stringDataResultSet == null) || (!_stringDataResultSet.ReadFirst()))
             throw new RecordNotFoundException("No record found.");
-         _stringDataResultSet.SetString(2, newStringData.Data);
-         _stringDataResultSet.SetInt32(3, newStringData.NextStringDataId);
+         _stringDataResultSet.SetString(1, newStringData.Data);
+         _stringDataResultSet.SetInt32(2, newStringData.NextStringDataId);
          try
          {
             _stringDataResultSet.Update();
@@ -2484,7 +2488,10 @@ namespace Velviza.FRS.Database
          if(resultSet == null)
             return null;
          if (!resultSet.ReadFirst())
+         {
+            resultSet.Dispose();
             return null;
+         }
          var rep = new TraitRep
                       {
                           Name = trait.Name, 
@@ -3012,15 +3019,20 @@ namespace Velviza.FRS.Database
          }
          else
          {
-            condition = string.Format("TraitId = {0} AND TemplateId = {1} AND RepId = '{2}'",
-               traitId, templateId, repId.Value.ToShortDateString());
+            condition = string.Format("TraitId = {0} AND TemplateId = {1} AND RepId = @repId",
+               traitId, templateId);
          }
          string selectString = string.Format("SELECT {0} FROM {1} WHERE {2} ORDER BY {3}", "*",
                                              TraitTemplatesTableName, condition, "SortOrder");
 
          if (_traitTemplatesResultSet != null)
             _traitTemplatesResultSet.Dispose();
-         _traitTemplatesResultSet = ExecuteQueryOnDatabaseResultSet(_connection, new[] { selectString });
+         using (SqlCeCommand cmd = CreateCommand(_connection))
+         {
+            cmd.CommandText = selectString;
+            cmd.Parameters.Add("@repId", repId);
+            _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+         }
          return _traitTemplatesResultSet;
       }
 
@@ -3333,8 +3345,7 @@ namespace Velviza.FRS.Database
          if (!IsConnected)
             Connect(DatabasePath);
          using (SqlCeCommand cmd = CreateCommand(_connection))
-         {
-            SqlCeResultSet traitDataResultSet = GetMatchingResultSet(cmd, TraitDataTableName,
+         using (SqlCeResultSet traitDataResultSet = GetMatchingResultSet(cmd, TraitDataTableName,
                                                                      TraitDataIndexPlotId, new object[]
                                                                                               {
                                                                                                  plotKey.PlotId,
@@ -3342,7 +3353,8 @@ namespace Velviza.FRS.Database
                                                                                                  traitQuery.Trait.RepId,
                                                                                                  traitQuery.Trait.
                                                                                                     TraitId
-                                                                                              });
+                                                                                              }))
+         {
             if (!traitDataResultSet.Read())
             {
                SqlCeUpdatableRecord record = traitDataResultSet.CreateRecord();
@@ -3399,8 +3411,7 @@ namespace Velviza.FRS.Database
          if (!IsConnected)
             Connect(DatabasePath);
          using (SqlCeCommand cmd = CreateCommand(_connection))
-         {
-            SqlCeResultSet traitDataResultSet = GetMatchingResultSet(cmd, TraitDataTableName,
+         using (SqlCeResultSet traitDataResultSet = GetMatchingResultSet(cmd, TraitDataTableName,
                                                                      TraitDataIndexPlotId, new object[]
                                                                                               {
                                                                                                  plotKey.PlotId,
@@ -3408,7 +3419,8 @@ namespace Velviza.FRS.Database
                                                                                                  traitQuery.Trait.RepId,
                                                                                                  traitQuery.Trait.
                                                                                                     TraitId
-                                                                                              });
+                                                                                              }))
+         {
             if (traitDataResultSet.Read())
             {
                try
@@ -3628,6 +3640,8 @@ namespace Velviza.FRS.Database
             {
                while (resultSet.Read())
                {
+                  if (resultSet["NumericData"] == DBNull.Value)
+                     continue;
                   var val = (Double) resultSet["NumericData"];
                   if (Object.Equals(val, searchKey))
                      list.Add(new PlotPosition((int) resultSet["Range"], (int) resultSet["Row"]));
@@ -3653,6 +3667,8 @@ namespace Velviza.FRS.Database
             {
                while (resultSet.Read())
                {
+                  if (resultSet["DateData"] == DBNull.Value)
+                     continue;
                   var val = (DateTime) resultSet["DateData"];
                   if (val.Year == searchKey.Year && val.Day == searchKey.Day && val.Month == searchKey.Month)
                      list.Add(new PlotPosition((int) resultSet["Range"], (int) resultSet["Row"]));

@@ -694,7 +694,7 @@ namespace Velviza.Frs.Database.Data {
         /// Valid characters are the <see href="http://msdn.microsoft.com/en-us/library/system.io.path.getinvalidpathchars.aspx">valid</see> characters for the Compact Framework 3.5.
         /// </remarks>
         private static void ValidatePath ( string path ) {
-            if( path != null && string.IsNullOrEmpty ( path.Trim ( ) ) ) {
+            if( path == null || string.IsNullOrEmpty ( path.Trim ( ) ) ) {
                 throw new Velviza.Frs.Database.Exceptions.SystemDataException ( ResourceFetcher.GetResourceString ( "FilePathEmpty" ) );
             }
             try {
