@@ -1123,7 +1123,14 @@ namespace Velviza.FRS.Database
          {
             cmd.CommandText = selectString;
             cmd.Parameters.Add("@repId", traitTemplate.RepId);
-            _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+            try
+            {
+               _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+            }
+            catch (SqlCeException sqlEx)
+            {
+               DatabaseErrorHandler.ProcessSqlError(sqlEx);
+            }
          }
          _traitTemplatesResultSet.Dispose();
          _traitTemplatesResultSet = null;
@@ -3031,7 +3038,14 @@ namespace Velviza.FRS.Database
          {
             cmd.CommandText = selectString;
             cmd.Parameters.Add("@repId", repId);
-            _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+            try
+            {
+               _traitTemplatesResultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable | ResultSetOptions.Scrollable);
+            }
+            catch (SqlCeException sqlEx)
+            {
+               DatabaseErrorHandler.ProcessSqlError(sqlEx);
+            }
          }
          return _traitTemplatesResultSet;
       }
