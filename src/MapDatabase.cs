@@ -747,27 +747,27 @@ namespace Velviza.FRS.Database
 
       public void AddDefaultRecords()
       {
-         Identifier rangeIdentifier = new Identifier()
+         Identifier identifier = new Identifier()
                                          {
                                             Name = "Range",
                                             DisplayName = "Range",
                                             SortOrder = 1,
                                             Type = Identifier.IdentifierType.Range
                                          };
-         AddIdentifierRecord(rangeIdentifier);
-         rangeIdentifier.Name = "Row";
-         rangeIdentifier.DisplayName = "Row";
-         rangeIdentifier.SortOrder = 2;
-         rangeIdentifier.Type = Identifier.IdentifierType.Row;
-         AddIdentifierRecord(rangeIdentifier);
+         AddIdentifierRecord(identifier);
+         identifier.Name = "Row";
+         identifier.DisplayName = "Row";
+         identifier.SortOrder = 2;
+         identifier.Type = Identifier.IdentifierType.Row;
+         AddIdentifierRecord(identifier);
          Map mapSettings = ReadMapRecord();
          if (mapSettings.Type == Map.MapType.PlotId)
          {
-            rangeIdentifier.Name = "StdPlotId";
-            rangeIdentifier.DisplayName = "Plot";
-            rangeIdentifier.SortOrder = 3;
-            rangeIdentifier.Type = Identifier.IdentifierType.StdPlotId;
-            AddIdentifierRecord(rangeIdentifier);
+            identifier.Name = "StdPlotId";
+            identifier.DisplayName = "Plot";
+            identifier.SortOrder = 3;
+            identifier.Type = Identifier.IdentifierType.StdPlotId;
+            AddIdentifierRecord(identifier);
          }
       }
       #endregion
