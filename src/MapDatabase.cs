@@ -1115,13 +1115,13 @@ namespace Velviza.FRS.Database
             condition = string.Format("TraitId = {0} AND TemplateId = {1} AND RepId = @repId",
                                              traitTemplate.TraitId, traitTemplate.TemplateId);
          }
-         string selectString = string.Format("Delete FROM {0} WHERE {1}", TraitTemplatesTableName, condition);
+         string deleteString = string.Format("Delete FROM {0} WHERE {1}", TraitTemplatesTableName, condition);
 
          if (_traitTemplatesResultSet != null)
             _traitTemplatesResultSet.Dispose();
          using (SqlCeCommand cmd = CreateCommand(_connection))
          {
-            cmd.CommandText = selectString;
+            cmd.CommandText = deleteString;
             cmd.Parameters.Add("@repId", traitTemplate.RepId);
             try
             {
