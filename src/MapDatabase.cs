@@ -3068,7 +3068,7 @@ namespace Velviza.FRS.Database
          if (!IsConnected)
             Connect(DatabasePath);
 
-         string selectString = string.Format("Select Range, Row FROM Plots WHERE Status = {0}", 2 /*Plot.Status.Filler*/);
+         string selectString = string.Format("Select Range, Row FROM Plots WHERE Status = {0}", (int)Plot.Status.Filler);
          SqlCeResultSet resultSet = ExecuteQueryOnDatabaseResultSet(_connection, new[] { selectString });
          try
          {
