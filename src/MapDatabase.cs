@@ -2357,7 +2357,7 @@ namespace Velviza.FRS.Database
                            {
                               foundToday = true;
                            }
-                           TraitTemplates tempRep = new TraitTemplates()
+                           TraitTemplates repTemplate = new TraitTemplates()
                                                        {
                                                           TraitId = rep.TraitId,
                                                           SortOrder = mapTrait.SortOrder,
@@ -2365,8 +2365,8 @@ namespace Velviza.FRS.Database
                                                           RepId = rep.RepId
                                                        };
                            rep.Name = rep.Name + ":" + rep.RepId.ToShortDateString();
-                           MapTraitTemplateInfo mapTrait2 = new MapTraitTemplateInfo(tempRep, rep);
-                           list.Add(mapTrait2);
+                           MapTraitTemplateInfo repMapTrait = new MapTraitTemplateInfo(repTemplate, rep);
+                           list.Add(repMapTrait);
                         }
                         if (!foundToday)
                         {
