@@ -3512,8 +3512,8 @@ namespace Velviza.FRS.Database
          List<string> collection = new List<string>();
          if (stringData.Length > 200)
          {
-            int many = (stringData.Length + 199)/200;
-            for (int i = 0; i < many; ++i)
+            int numberOfParts = (stringData.Length + 199)/200;
+            for (int i = 0; i < numberOfParts; ++i)
             {
                int pos = 200*i;
                collection.Add(stringData.Substring(pos, Math.Min(200, stringData.Length - pos)));
