@@ -3703,25 +3703,25 @@ namespace Velviza.FRS.Database
             cmd.CommandType = CommandType.Text;
             cmd.CommandText = @"SELECT Range, Row, StringDataId FROM IdentifierData INNER JOIN Plots ON IdentifierData.PlotID = Plots.PlotID WHERE IdentifierData.IdentID = @identifierId AND IdentifierData.StringDataId > 0";
             cmd.Parameters.Add("@identifierId", identifierId);
-            List<Int32> stdDataIds = new List<Int32>();
+            List<Int32> stringDataIds = new List<Int32>();
             List<PlotPosition> plotPositions = new List<PlotPosition>();
             using (SqlCeResultSet resultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable))
             {
                while (resultSet.Read())
                {
-                  stdDataIds.Add((Int32)resultSet["StringDataId"]);
+                  stringDataIds.Add((Int32)resultSet["StringDataId"]);
                   plotPositions.Add(new PlotPosition((Int32)resultSet["Range"], (Int32)resultSet["Row"]));
                }
             }
             cmd.CommandType = CommandType.TableDirect;
             cmd.CommandText = StringDataTableName;
             cmd.IndexName = StringDataIndexStringId;
-            for (var i = 0; i < stdDataIds.Count; ++i)
+            for (var i = 0; i < stringDataIds.Count; ++i)
             {
                StringBuilder sb = new StringBuilder(200);
                bool match = false;
                int dataId = 0;
-               cmd.SetRange(DbRangeOptions.Match, new object[] { stdDataIds[i] }, null);
+               cmd.SetRange(DbRangeOptions.Match, new object[] { stringDataIds[i] }, null);
                using (SqlCeResultSet resultSet = cmd.ExecuteResultSet(ResultSetOptions.Updatable))
                {
                   if (resultSet.ReadFirst())
@@ -3735,8 +3735,8 @@ namespace Velviza.FRS.Database
                      {
                         var substring = searchKey.Substring(0, startVal.Length);
 
-                        var decision = Regex.Match(substring, pattern, RegexOptions.IgnoreCase);
-                        if (decision.Success)
+                        var startMatch = Regex.Match(substring, pattern, RegexOptions.IgnoreCase);
+                        if (startMatch.Success)
                            match = true;
                      }
                   }
