@@ -425,7 +425,7 @@ namespace Velviza.Frs.Database
             {
                 numberOfParts = 1;
             }
-            var self = new StringData[numberOfParts];
+            var parts = new StringData[numberOfParts];
             
             if(numberOfParts > 1)
             {
@@ -434,7 +434,7 @@ namespace Velviza.Frs.Database
 
                 for (int i = 0; i < numberOfParts; ++i)
                 {
-                    self[i] = new StringData { Data = data.Substring(currentSubstringStart, currentSubstringLength) };
+                    parts[i] = new StringData { Data = data.Substring(currentSubstringStart, currentSubstringLength) };
                     currentSubstringStart += currentSubstringLength;
                     int currentLength = data.Length - currentSubstringStart;
                     currentSubstringLength = currentLength > 200 ? 200 : currentLength;
@@ -442,9 +442,9 @@ namespace Velviza.Frs.Database
             }
             else
             {
-                self[0] = new StringData { Data = data };
+                parts[0] = new StringData { Data = data };
             }
-            return self;
+            return parts;
         }
         #endregion StringData
 
@@ -466,7 +466,7 @@ namespace Velviza.Frs.Database
 
         public static SubMap ToSubMapRecord(this SqlCeResultSet resultSet)
         {
-            SubMap self = new SubMap
+            SubMap subMap = new SubMap
             {
                 DatabaseId = resultSet.GetInt32(0),
                 CurrentNavigationId = resultSet.GetInt32(1),
@@ -475,7 +475,7 @@ namespace Velviza.Frs.Database
                 EndPlotPosition = new PlotPosition(resultSet.GetInt32(5), resultSet.GetInt32(6)),
                 Name = resultSet.GetString(7)
             };
-            return self;
+            return subMap;
         }
         #endregion SubMap
 
