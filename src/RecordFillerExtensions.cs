@@ -330,8 +330,8 @@ namespace Velviza.Frs.Database
                 record["Name"] = trait.Name;
                 record["Description"] = trait.Description;
                 record["Type"] = System.Convert.ToInt16(trait.Type);
-                record["Length"] = System.Convert.ToInt16(trait.Length);
-                record["Precision"] = System.Convert.ToInt16(trait.Precision);
+                record["Length"] = trait.Length;
+                record["Precision"] = trait.Precision;
                 record["Repetitive"] = System.Convert.ToByte(trait.Repetitive);
                 record["DataSource"] = System.Convert.ToInt16(trait.DataSource);
                 record["DefaultValue"] = System.Convert.ToString(trait.DefaultValue);

@@ -93,7 +93,7 @@ namespace Velviza.Frs.Database
 			try
 			{
 				resultSet.SetInt16(5, Convert.ToInt16(traitData.Type));
-				resultSet.SetBoolean(6, Convert.ToBoolean(traitData.Exported));
+				resultSet.SetBoolean(6, traitData.Exported);
 				resultSet.SetInt32(7, traitData.SequenceNumber);
 				resultSet.SetSqlDouble(8, traitData.NumericData);
 				resultSet.SetSqlDateTime(9, traitData.DateData);
