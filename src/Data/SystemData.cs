@@ -698,8 +698,8 @@ namespace Velviza.Frs.Database.Data {
                 throw new Velviza.Frs.Database.Exceptions.SystemDataException ( ResourceFetcher.GetResourceString ( "FilePathEmpty" ) );
             }
             try {
-                var filename = Path.GetPathRoot ( path );
-                if( filename.IndexOfAny ( Path.GetInvalidPathChars ( ) ) >= 0 ) {
+                var pathRoot = Path.GetPathRoot ( path );
+                if( pathRoot.IndexOfAny ( Path.GetInvalidPathChars ( ) ) >= 0 ) {
                     throw new Velviza.Frs.Database.Exceptions.SystemDataException ( ResourceFetcher.GetResourceString ( "FilePathInvalid" ) );
                 }
             }
