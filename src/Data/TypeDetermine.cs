@@ -70,13 +70,13 @@ namespace Velviza.FRS.Database.Data
             return false;
         }
 
-        private bool IsDate(string strNumber)
+        private bool IsDate(string strDate)
         {
-            var floatExpression = new Regex(DateMatch + "|" + DateTimeMatch);
-            if (floatExpression.IsMatch(strNumber))
+            var dateExpression = new Regex(DateMatch + "|" + DateTimeMatch);
+            if (dateExpression.IsMatch(strDate))
             {
                 Precision = 0;
-                Length = strNumber.Length;
+                Length = strDate.Length;
                 return true;
             }
             return false;
