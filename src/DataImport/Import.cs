@@ -818,12 +818,12 @@ namespace Velviza.Frs.Database.DataImport
             using (var file = File.OpenRead(_importFile))
             {
                 var streamReader = new StreamReader(file);
-                var myString = streamReader.ReadToEnd();
+                var fileText = streamReader.ReadToEnd();
                 streamReader.Close();
                 file.Close();
-                myString = myString.Replace("\r", "");
-                myString = myString.TrimEnd('\n');
-                _lines = myString.Split('\n').ToList();
+                fileText = fileText.Replace("\r", "");
+                fileText = fileText.TrimEnd('\n');
+                _lines = fileText.Split('\n').ToList();
                 if (!_lines[0].StartsWith("FILECREATED"))
                 {
                     throw new BadFileTypeException("File Format Improper");
