@@ -79,8 +79,8 @@ namespace Velviza.FRS.Database.Export
 
                     //Write column header
                     var headerRow = new StringBuilder(50);
-                    foreach (string t in _columnHeaders)
-                        headerRow.Append(t + listSeparator);
+                    foreach (string columnHeader in _columnHeaders)
+                        headerRow.Append(columnHeader + listSeparator);
 
                     outputFile.WriteLine(headerRow.ToString().Trim(listSeparator[0]));
 
