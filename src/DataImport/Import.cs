@@ -692,7 +692,7 @@ namespace Velviza.Frs.Database.DataImport
             {
                 case Trait.TraitType.Int:
                 case Trait.TraitType.Double:
-                    traitData.NumericData = (double)Convert.ToDouble(value);
+                    traitData.NumericData = Convert.ToDouble(value);
                     break;
                 case Trait.TraitType.String:
                     var newStringData = new StringData { Data = value };
