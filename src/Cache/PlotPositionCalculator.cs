@@ -128,8 +128,8 @@ namespace Velviza.FRS.Database.Cache
                             // if (Range - 1) is odd.
                             // Relative ID = RowsWide * ((Range - 1) / 1) + (Row - 1) + (Range - 1) % 1 + 1
                             // if (Range - 1) is even.
-                            int s1 = physicalPosition.Range - 1;
-                            if (s1 % 2 == 1)
+                            int zeroBasedRange = physicalPosition.Range - 1;
+                            if (zeroBasedRange % 2 == 1)
                             {
                                 relativeId = _map.MapSize.RowsWide * ((physicalPosition.Range - 1) / 1) +
                                      (_map.MapSize.RowsWide - physicalPosition.Row) + (physicalPosition.Range - 1) % 1 + 1;
@@ -146,8 +146,8 @@ namespace Velviza.FRS.Database.Cache
                             // if (Row - 1) is odd.
                             // Relative ID = RangesDeep * ((Row - 1) / 1) + (Range - 1) + (Row - 1) % 1 + 1
                             // if (Row - 1) is even                              
-                            int i0 = physicalPosition.Row - 1;
-                            if (i0 % 2 == 1)
+                            int zeroBasedRow = physicalPosition.Row - 1;
+                            if (zeroBasedRow % 2 == 1)
                             {
                                 relativeId = _map.MapSize.RangesDeep * ((physicalPosition.Row - 1) / 1) +
                                      (_map.MapSize.RangesDeep - physicalPosition.Range) + (physicalPosition.Row - 1) % 1 + 1;
