@@ -529,9 +529,9 @@ namespace Velviza.FRS.Database.Cache
             return trait.TraitId;
         }
 
-        private bool IsPlotInCache(CacheKey plotPosition)
+        private bool IsPlotInCache(CacheKey cacheKey)
         {
-            return _plotCache.ContainsKey(plotPosition);
+            return _plotCache.ContainsKey(cacheKey);
         }
 
         private void TrimCache()
