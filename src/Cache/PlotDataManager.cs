@@ -142,16 +142,16 @@ namespace Velviza.FRS.Database.Cache
         /// </returns>
         public string GetTraitText(TraitQuery traitQuery)
         {
-            CacheKey plotKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
+            CacheKey cacheKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
 
             // Check if the plot data is in the cache, if it isn't explicitly request it.
-            if (!IsPlotInCache(plotKey))
+            if (!IsPlotInCache(cacheKey))
             {
                 // Plot isn't in cache, explicitly fetch data.
-                AddNewPlotCacheItem(plotKey, false);
+                AddNewPlotCacheItem(cacheKey, false);
             }
 
-            PlotKey localPlotKey = _plotCache[plotKey].PlotKey;
+            PlotKey localPlotKey = _plotCache[cacheKey].PlotKey;
 
             if (localPlotKey.PlotId == 0)
             {
@@ -166,16 +166,16 @@ namespace Velviza.FRS.Database.Cache
             int traitKey = GetTraitKey(traitQuery.Trait);
 
             // Check if the gui has already fetched this data, if so return it.
-            if (_plotCache[plotKey].HasTrait(traitKey))
+            if (_plotCache[cacheKey].HasTrait(traitKey))
             {
-                return _plotCache[plotKey].GetTraitData(traitKey);
+                return _plotCache[cacheKey].GetTraitData(traitKey);
             }
 
             // Didn't find it in the cache, go lookup the value.
             string traitString = _traitController.GetTraitData(localPlotKey, traitQuery);
 
             // Cache result, then return to caller.
-            UpdateCacheTraitValue(plotKey, traitKey, traitString);
+            UpdateCacheTraitValue(cacheKey, traitKey, traitString);
 
             return traitString;
         }
@@ -243,16 +243,16 @@ namespace Velviza.FRS.Database.Cache
             // Write data to the back up log.
             WriteDataToBackupLog(traitQuery, traitData, identifiers, traitsInTemplate);
 
-            CacheKey plotKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
+            CacheKey cacheKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
 
             // Check if the plot data is in the cache, if it isn't explicitly request it.
-            if (!IsPlotInCache(plotKey))
+            if (!IsPlotInCache(cacheKey))
             {
                 // Plot isn't in cache, explicitly fetch data and create the plot if its missing.
-                AddNewPlotCacheItem(plotKey, true);
+                AddNewPlotCacheItem(cacheKey, true);
             }
 
-            PlotKey localPlotKey = _plotCache[plotKey].PlotKey;
+            PlotKey localPlotKey = _plotCache[cacheKey].PlotKey;
 
             // Check if the plot or sub plot is missing, if so create them and recache the plot.
             bool recreatePlot = false;
@@ -261,7 +261,7 @@ namespace Velviza.FRS.Database.Cache
             {
                 recreatePlot = true;
             }
-            else if (!PlotPosition.IsNullOrEmpty(plotKey.SubPlotPosition) && localPlotKey.SubPlotId == 0)
+            else if (!PlotPosition.IsNullOrEmpty(cacheKey.SubPlotPosition) && localPlotKey.SubPlotId == 0)
             {
                 recreatePlot = true;
             }
@@ -269,17 +269,17 @@ namespace Velviza.FRS.Database.Cache
             if (recreatePlot)
             {
                 // Replace the old plot tag in the cache, this forces the plot to be created either in the database.
-                _plotCache[plotKey] = _cacheItemCreator.CreatePlotCacheItem(plotKey.PlotPosition, plotKey.SubPlotPosition, true);
+                _plotCache[cacheKey] = _cacheItemCreator.CreatePlotCacheItem(cacheKey.PlotPosition, cacheKey.SubPlotPosition, true);
             }
 
-            localPlotKey = _plotCache[plotKey].PlotKey;
+            localPlotKey = _plotCache[cacheKey].PlotKey;
 
             // Save trait to database and return the exact value that was saved (trait specific).
             string traitDataValue = _traitController.SaveTraitData(localPlotKey, traitQuery, traitData);
 
             // Update in the cache
             int traitKey = GetTraitKey(traitQuery.Trait);
-            UpdateCacheTraitValue(plotKey, traitKey, traitDataValue);
+            UpdateCacheTraitValue(cacheKey, traitKey, traitDataValue);
 
             return traitDataValue;
         }
@@ -301,15 +301,15 @@ namespace Velviza.FRS.Database.Cache
         /// </returns>
         public bool RemoveTraitData(TraitQuery traitQuery, IList<Identifier> identifiers, IList<MapTraitTemplateInfo> traitsInTemplate)
         {
-            CacheKey plotKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
+            CacheKey cacheKey = GetPlotCacheKey(traitQuery.PlotPosition, traitQuery.SubPlotPosition);
 
             // Check if the plot data is in the cache, if it isn't explicitly request it.
-            if (!IsPlotInCache(plotKey))
+            if (!IsPlotInCache(cacheKey))
             {
                 return false;
             }
 
-            PlotKey localPlotKey = _plotCache[plotKey].PlotKey;
+            PlotKey localPlotKey = _plotCache[cacheKey].PlotKey;
 
             // Save trait to database and return the exact value that was saved (trait specific).
             bool removeAction = _traitController.RemoveTraitData(localPlotKey, traitQuery);
@@ -321,8 +321,8 @@ namespace Velviza.FRS.Database.Cache
 
             // Update in the cache
             int traitKey = GetTraitKey(traitQuery.Trait);
-            UpdateCacheTraitValue(plotKey, traitKey, string.Empty);
-            UpdatePlotDataState(plotKey, false, false);
+            UpdateCacheTraitValue(cacheKey, traitKey, string.Empty);
+            UpdatePlotDataState(cacheKey, false, false);
 
             // Write data to the back up log.
             WriteDataToBackupLog(traitQuery, null, identifiers, traitsInTemplate);
@@ -414,16 +414,16 @@ namespace Velviza.FRS.Database.Cache
         /// </returns>
         public Plot.Status GetPlotStatus(PlotPosition plotPosition, PlotPosition subPlotPosition)
         {
-            CacheKey plotKey = GetPlotCacheKey(plotPosition, subPlotPosition);
+            CacheKey cacheKey = GetPlotCacheKey(plotPosition, subPlotPosition);
 
             //Check if the plot data is in the cache, if it isn't explicitly request it.
-            if (!IsPlotInCache(plotKey))
+            if (!IsPlotInCache(cacheKey))
             {
                 //Plot isn't in cache, explicitly fetch data.
-                AddNewPlotCacheItem(plotKey, false);
+                AddNewPlotCacheItem(cacheKey, false);
             }
 
-            PlotKey localPlotKey = _plotCache[plotKey].PlotKey;
+            PlotKey localPlotKey = _plotCache[cacheKey].PlotKey;
 
             // The database id will be 0 if no plot existed in the location cached.
             if (localPlotKey.PlotId == 0)
@@ -440,10 +440,10 @@ namespace Velviza.FRS.Database.Cache
                     return Plot.Status.Active;
                 }
 
-                return _plotCache[plotKey].SubPlotStatus;
+                return _plotCache[cacheKey].SubPlotStatus;
             }
 
-            return _plotCache[plotKey].PlotStatus;
+            return _plotCache[cacheKey].PlotStatus;
         }
 
         /// <summary>
@@ -461,16 +461,16 @@ namespace Velviza.FRS.Database.Cache
         /// </returns>
         public bool PlotHasData(PlotPosition plotPosition, bool checkSubplot)
         {
-            CacheKey plotKey = GetPlotCacheKey(plotPosition, PlotPosition.Empty);
+            CacheKey cacheKey = GetPlotCacheKey(plotPosition, PlotPosition.Empty);
 
             //Check if the plot data is in the cache, if it isn't explicitly request it.
-            if (!IsPlotInCache(plotKey))
+            if (!IsPlotInCache(cacheKey))
             {
                 //Plot isn't in cache, explicitly fetch data.
-                AddNewPlotCacheItem(plotKey, false);
+                AddNewPlotCacheItem(cacheKey, false);
             }
 
-            PlotKey localPlotKey = _plotCache[plotKey].PlotKey;
+            PlotKey localPlotKey = _plotCache[cacheKey].PlotKey;
 
             // The database id will be 0 if no plot existed in the location cached so data doesn't exist.
             if (localPlotKey.PlotId == 0)
@@ -480,22 +480,22 @@ namespace Velviza.FRS.Database.Cache
 
             if (checkSubplot)
             {
-                if (!_plotCache[plotKey].CheckedForSubPlotData)
+                if (!_plotCache[cacheKey].CheckedForSubPlotData)
                 {
-                    _plotCache[plotKey].PlotHasSubPlotData = _traitController.PlotHasData(localPlotKey, true);
-                    _plotCache[plotKey].CheckedForSubPlotData = true;
+                    _plotCache[cacheKey].PlotHasSubPlotData = _traitController.PlotHasData(localPlotKey, true);
+                    _plotCache[cacheKey].CheckedForSubPlotData = true;
                 }
 
-                return _plotCache[plotKey].PlotHasSubPlotData;
+                return _plotCache[cacheKey].PlotHasSubPlotData;
             }
 
-            if (!_plotCache[plotKey].CheckedForPlotData)
+            if (!_plotCache[cacheKey].CheckedForPlotData)
             {
-                _plotCache[plotKey].PlotHasData = _traitController.PlotHasData(localPlotKey, false);
-                _plotCache[plotKey].CheckedForPlotData = true;
+                _plotCache[cacheKey].PlotHasData = _traitController.PlotHasData(localPlotKey, false);
+                _plotCache[cacheKey].CheckedForPlotData = true;
             }
 
-            return _plotCache[plotKey].PlotHasData;
+            return _plotCache[cacheKey].PlotHasData;
         }
 
         private void AddNewPlotCacheItem(CacheKey cacheKey, bool creatIfMissing)
