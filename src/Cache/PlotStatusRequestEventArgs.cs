@@ -17,7 +17,7 @@ namespace Velviza.FRS.Database.Cache {
         }
 
         /// <summary>
-        /// Gets the plot position to look up. This position will be within the sub todaysPlots if one is being used.
+        /// Gets the plot position to look up. This position will be within the sub map if one is being used.
         /// </summary>
         public PlotPosition PlotPosition { get; private set; }
 
@@ -27,7 +27,7 @@ namespace Velviza.FRS.Database.Cache {
         public Plot.Status PlotStatus { get; set; }
 
         /// <summary>
-        /// Gets a value indicating if the plot is off the sub todaysPlots.
+        /// Gets a value indicating if the plot is off the sub map.
         /// </summary>
         public bool OutOfSubMap { get; set; }
 

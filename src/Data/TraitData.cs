@@ -4,7 +4,7 @@ using Velviza.Frs.Database.Exceptions;
 
 namespace Velviza.Frs.Database.Data {
     /// <summary>
-    /// Class <see cref="TraitData"/> contains a set of properties that define the TraitData table. This table contains values for traits on field todaysPlots.
+    /// Class <see cref="TraitData"/> contains a set of properties that define the TraitData table. This table contains values for traits on field maps.
     /// No string values are set in this entity.
     /// </summary>
     /// <remarks>
@@ -110,8 +110,8 @@ namespace Velviza.Frs.Database.Data {
         public int StringDataId { get; set; }
 
         /// <summary>
-        /// Gets or sets the sub plot id associated with this data value. Only relevent if the todaysPlots is a sub todaysPlots collection and a sub plot
-        /// is selected for the associated todaysPlots.
+        /// Gets or sets the sub plot id associated with this data value. Only relevent if the map is a sub map collection and a sub plot
+        /// is selected for the associated map.
         /// </summary>
         /// <exception cref="TraitException">Thrown when setting the value to a negative number.</exception>
         public int SubPlotId {
