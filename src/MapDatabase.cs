@@ -2209,10 +2209,10 @@ namespace Velviza.FRS.Database
             return null;
          if (!_navigationDataResultSet.ReadFirst())
             return null;
-         NavigationData NavigationData = _navigationDataResultSet.ToNavigationDataRecord();
+         NavigationData navigationData = _navigationDataResultSet.ToNavigationDataRecord();
          _navigationDataResultSet.Dispose();
          _navigationDataResultSet = null;
-         return NavigationData;
+         return navigationData;
       }
 
 
@@ -2234,10 +2234,10 @@ namespace Velviza.FRS.Database
             return null;
          if (!_stringDataResultSet.ReadFirst())
             return null;
-         StringData StringData = _stringDataResultSet.ToStringDataRecord();
+         StringData stringData = _stringDataResultSet.ToStringDataRecord();
          _stringDataResultSet.Dispose();
          _stringDataResultSet = null;
-         return StringData;
+         return stringData;
       }
 
 
